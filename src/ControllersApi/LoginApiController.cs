@@ -2,6 +2,7 @@ using Angel.Common;
 using Angel.DAL;
 using Angel.DAL.BaseDAL;
 using Angel.Models;
+using MiroRio.ControllersApi.Admin;
 using System.Collections.Generic;
 using System.Net.Http;
 using System.Web.Http;

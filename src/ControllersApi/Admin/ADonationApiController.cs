@@ -7,7 +7,7 @@ using System.Web.Http;
 
 namespace MiroRio.ControllersApi.Admin
 {
-    public class ADonationApiController : ABaseApiController
+    public class ADonationApiController : BaseApiController
     {
         // GET api/<controller>
         public HttpResponseMessage Get1()

@@ -12,7 +12,7 @@ using System.Web.Security;
 
 namespace MiroRio.ControllersApi.Admin
 {
-    public class ALoginApiController : ABaseApiController
+    public class ALoginApiController : BaseApiController
     {
         // GET api/<controller>
         public IEnumerable<string> Get(int id)
@@ -22,7 +22,7 @@ namespace MiroRio.ControllersApi.Admin
         // GET api/<controller>
         public HttpResponseMessage Get()
         {
-            DataTable dt = MyBll.GetDataTableToID("selectManager");
+            DataTable dt = MyBll.GetDataTableToIDWhere("selectManager", " AExam_Admin");
 
             return GetJSONMessage("{\"code\":0,\"data\":" + ToJson(dt) + "}");
         }

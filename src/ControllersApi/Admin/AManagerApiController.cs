@@ -11,7 +11,7 @@ using System.Web.Http;
 
 namespace MiroRio.ControllersApi.Admin
 {
-    public class AManagerApiController : ABaseApiController
+    public class AManagerApiController : BaseApiController
     {
         // GET api/<controller>
         public IEnumerable<string> Get(int id)

@@ -13,7 +13,7 @@ namespace MiroRio.ControllersApi.Admin
     /// <summary>
     /// 管理员登录日志接口控制器
     /// </summary>
-    public class AManagerLogApiController : ABaseApiController
+    public class AManagerLogApiController : BaseApiController
     {
         // GET api/<controller>
         public IEnumerable<string> Get(int id)

@@ -9,7 +9,7 @@ using System.Data;
 
 namespace MiroRio.ControllersApi.Admin
 {
-    public class AMemberApiController : ABaseApiController
+    public class AMemberApiController : BaseApiController
     {
         // GET api/<controller>
         public IEnumerable<string> Get(int id)

@@ -13,7 +13,7 @@ namespace MiroRio.ControllersApi.Admin
     /// <summary>
     /// 后台菜单路由接口
     /// </summary>
-    public class AMenuApiController : ABaseApiController
+    public class AMenuApiController : BaseApiController
     {
         // GET api/<controller>
         public IEnumerable<string> Get(int id)

@@ -14,7 +14,7 @@ namespace MiroRio.ControllersApi.Admin
     /// Admin API for exam questions, including options a to d, optional image, voice and video
     /// paths, and links to multiple categories.
     /// </summary>
-    public class ATikuApiController : ABaseApiController
+    public class ATikuApiController : BaseApiController
     {
         // GET api/<controller>
         public IEnumerable<string> Get(int id)

@@ -14,7 +14,7 @@ namespace MiroRio.ControllersApi.Admin
     /// Admin API for question categories whose ParentID is not 0, plus the per-category count each
     /// one adds to the mock exam.
     /// </summary>
-    public class ATikuClass1ApiController : ABaseApiController
+    public class ATikuClass1ApiController : BaseApiController
     {
         // GET api/<controller>
         public IEnumerable<string> Get(int id)

@@ -9,7 +9,7 @@ using System.Data;
 
 namespace MiroRio.ControllersApi.Admin
 {
-    public class ATikuClassApiController : ABaseApiController
+    public class ATikuClassApiController : BaseApiController
     {
         // GET api/<controller>
         public IEnumerable<string> Get(int id)

@@ -13,7 +13,7 @@ namespace MiroRio.ControllersApi.Admin
     /// <summary>
     /// 仿真考试试题管理接口控制器
     /// </summary>
-    public class ATikuksApiController : ABaseApiController
+    public class ATikuksApiController : BaseApiController
     {
         // GET api/<controller>
         public IEnumerable<string> Get(int id)

@@ -16,7 +16,7 @@ namespace MiroRio.ControllersApi.Admin
     /// <summary>
     /// 仿真考试类型设置参数接口控制器
     /// </summary>
-    public class ATikuksClass1ApiController : ABaseApiController
+    public class ATikuksClass1ApiController : BaseApiController
     {
         // GET api/<controller>
         public IEnumerable<string> Get(int id)

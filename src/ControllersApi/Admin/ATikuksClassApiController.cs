@@ -13,7 +13,7 @@ namespace MiroRio.ControllersApi.Admin
     /// <summary>
     /// Admin API for the top-level categories in AExam_TikuksClass, meaning those with ParentID=0.
     /// </summary>
-    public class ATikuksClassApiController : ABaseApiController
+    public class ATikuksClassApiController : BaseApiController
     {
         // GET api/<controller>
         public IEnumerable<string> Get(int id)

@@ -11,7 +11,7 @@ using System.Web;
 
 namespace MiroRio.ControllersApi.Admin
 {
-    public class ABaseApiController : System.Web.Http.ApiController
+    public class BaseApiController : System.Web.Http.ApiController
     {
         /// <summary>
         /// 全局数据接口
