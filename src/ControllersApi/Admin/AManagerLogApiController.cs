@@ -48,9 +48,9 @@ namespace MiroRio.ControllersApi.Admin
             return this.GetJSONMessage("{\"code\":0,\"msg\": \"查询管理员登录日志成功\",\"data\":" + ToJson(dt) + ",\"count\": " + count + "}");
         }
         /// <summary>
-        /// 删除题库试题
+        /// 删除管理员登录日志
         /// </summary>
-        /// <param name="id">试题ID</param>
+        /// <param name="id">日志ID</param>
         /// <returns></returns>
         [HttpGet]
         public HttpResponseMessage Delete(int id)
@@ -65,7 +65,7 @@ namespace MiroRio.ControllersApi.Admin
                 string deleteid = keyValuePairs["id"].ToString();
 
                 paralistsys.Add(deleteid);
-                hashSetsys.Add("deleteTiku_one", paralistsys);
+                hashSetsys.Add("deleteManagerLog", paralistsys);
                 int execline = MyBll.InsUpdDelDataTableToParam(hashSetsys);
                 if (execline > 0)
                 {
@@ -79,13 +79,13 @@ namespace MiroRio.ControllersApi.Admin
             catch (Exception ex)
             {
                 msg = "";
-                Angel.Common.FileLog.WriteLog("Error：调用MiroRio.ControllersApi.Admin/ATikuApiController/Delete(int id)方法," + ex.ToString());
+                Angel.Common.FileLog.WriteLog("Error：调用MiroRio.ControllersApi.Admin/AManagerLogApiController/Delete(int id)方法," + ex.ToString());
             }
             return this.GetJSONMessage(msg);
         }
 
         /// <summary>
-        /// 批量删除题库试题
+        /// 批量删除管理员登录日志
         /// </summary>
         /// <param name="idsStr"></param>
         /// <returns></returns>
@@ -101,7 +101,7 @@ namespace MiroRio.ControllersApi.Admin
 
                 string ids = idsStr.Substring(0, idsStr.Length - 1).ToString();
                 paralistsys.Add(ids);
-                hashSetsys.Add("batchdeleteTiku_one", paralistsys);
+                hashSetsys.Add("batchdeleteManagerLog", paralistsys);
                 int execline = MyBll.InsUpdDelDataTableToParam(hashSetsys);
                 if (execline > 0)
                 {
@@ -115,7 +115,7 @@ namespace MiroRio.ControllersApi.Admin
             catch (Exception ex)
             {
                 msg = "";
-                Angel.Common.FileLog.WriteLog("Error：调用MiroRio.ControllersApi.Admin/ATikuApiController/Delete(int id)方法," + ex.ToString());
+                Angel.Common.FileLog.WriteLog("Error：调用MiroRio.ControllersApi.Admin/AManagerLogApiController/Delete(int id)方法," + ex.ToString());
             }
             return this.GetJSONMessage(msg);
         }

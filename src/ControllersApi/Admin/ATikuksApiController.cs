@@ -223,6 +223,7 @@ namespace MiroRio.ControllersApi.Admin
                 int execline = MyBll.InsUpdDelDataTableToParam(hashSetsys);
                 if (execline > 0)
                 {
+                    deleteTikuClassOrTikuks(deleteid);
                     msg = "{\"code\":0,\"msg\":\"删除信息成功！！\"}";
                 }
                 else
@@ -259,6 +260,7 @@ namespace MiroRio.ControllersApi.Admin
                 int execline = MyBll.InsUpdDelDataTableToParam(hashSetsys);
                 if (execline > 0)
                 {
+                    batchdeleteTikuClassOrTikuks(ids);
                     msg = "{\"code\":0,\"msg\":\"删除信息成功！！\"}";
                 }
                 else
