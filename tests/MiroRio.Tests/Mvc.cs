@@ -1,0 +1,82 @@
+using System;
+using System.Collections.Generic;
+using System.Collections.Specialized;
+using System.IO;
+using System.Text;
+using System.Web;
+using System.Web.Mvc;
+using System.Web.Routing;
+
+namespace MiroRio.Tests
+{
+    /// <summary>
+    /// The request an MVC controller sees: session, form, query string and a response that keeps
+    /// what is written (End stops the request, as ASP.NET's does).
+    /// </summary>
+    public class Browser : HttpContextBase
+    {
+        private readonly FakeRequest request = new FakeRequest();
+        private readonly FakeResponse response = new FakeResponse();
+        private readonly FakeSession session = new FakeSession();
+
+        public override HttpRequestBase Request { get { return request; } }
+        public override HttpResponseBase Response { get { return response; } }
+        public override HttpSessionStateBase Session { get { return session; } }
+        public NameValueCollection Form { get { return request.Form; } }
+        public NameValueCollection Query { get { return request.QueryString; } }
+        public string Written { get { return response.Text.ToString(); } }
+        public byte[] Bytes { get { return response.Bytes.ToArray(); } }
+
+        /// <summary>
+        /// Hands the controller this request, as MVC does before an action runs.
+        /// </summary>
+        public T Open<T>(T controller) where T : Controller
+        {
+            Site.Request("");
+            controller.ControllerContext = new ControllerContext(new RequestContext(this, new RouteData()), controller);
+            return controller;
+        }
+
+        public void SignIn(int uid, string subject)
+        {
+            session["uid"] = uid;
+            session["uname"] = "stu" + uid;
+            session["subject"] = subject;
+        }
+
+        private class FakeRequest : HttpRequestBase
+        {
+            private readonly NameValueCollection form = new NameValueCollection();
+            private readonly NameValueCollection query = new NameValueCollection();
+            public override NameValueCollection Form { get { return form; } }
+            public override NameValueCollection QueryString { get { return query; } }
+            public override string HttpMethod { get { return "GET"; } }
+            public override void ValidateInput() { }
+        }
+
+        private class FakeResponse : HttpResponseBase
+        {
+            public readonly StringBuilder Text = new StringBuilder();
+            public readonly MemoryStream Bytes = new MemoryStream();
+            public override string ContentType { get; set; }
+            public override void Write(string s) { Text.Append(s); }
+            public override void BinaryWrite(byte[] buffer) { Bytes.Write(buffer, 0, buffer.Length); }
+            public override void ClearContent() { Text.Clear(); Bytes.SetLength(0); }
+            public override void End() { throw new ResponseEnded(); }
+        }
+
+        private class FakeSession : HttpSessionStateBase
+        {
+            private readonly Dictionary<string, object> values = new Dictionary<string, object>();
+            public override object this[string name]
+            {
+                get { object v; return values.TryGetValue(name, out v) ? v : null; }
+                set { values[name] = value; }
+            }
+        }
+    }
+
+    public class ResponseEnded : Exception
+    {
+    }
+}
