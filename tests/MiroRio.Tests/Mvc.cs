@@ -18,10 +18,20 @@ namespace MiroRio.Tests
         private readonly FakeRequest request = new FakeRequest();
         private readonly FakeResponse response = new FakeResponse();
         private readonly FakeSession session = new FakeSession();
+        private readonly FakeServer server = new FakeServer();
 
         public override HttpRequestBase Request { get { return request; } }
         public override HttpResponseBase Response { get { return response; } }
         public override HttpSessionStateBase Session { get { return session; } }
+        public override HttpServerUtilityBase Server { get { return server; } }
+
+        /// <summary>
+        /// A file sent with the request (multipart form).
+        /// </summary>
+        public void Upload(string name, byte[] content)
+        {
+            request.Uploads.Add(new FakeFile { Name = name, Content = content });
+        }
         public NameValueCollection Form { get { return request.Form; } }
         public NameValueCollection Query { get { return request.QueryString; } }
         public string Written { get { return response.Text.ToString(); } }
@@ -48,6 +58,8 @@ namespace MiroRio.Tests
         {
             private readonly NameValueCollection form = new NameValueCollection();
             private readonly NameValueCollection query = new NameValueCollection();
+            public readonly List<FakeFile> Uploads = new List<FakeFile>();
+            public override HttpFileCollectionBase Files { get { return new FakeFiles(Uploads); } }
             public override NameValueCollection Form { get { return form; } }
             public override NameValueCollection QueryString { get { return query; } }
             public override string HttpMethod { get { return "GET"; } }
@@ -63,6 +75,30 @@ namespace MiroRio.Tests
             public override void BinaryWrite(byte[] buffer) { Bytes.Write(buffer, 0, buffer.Length); }
             public override void ClearContent() { Text.Clear(); Bytes.SetLength(0); }
             public override void End() { throw new ResponseEnded(); }
+        }
+
+        private class FakeFiles : HttpFileCollectionBase
+        {
+            private readonly List<FakeFile> files;
+            public FakeFiles(List<FakeFile> files) { this.files = files; }
+            public override HttpPostedFileBase this[int index] { get { return files[index]; } }
+        }
+
+        private class FakeFile : HttpPostedFileBase
+        {
+            public string Name;
+            public byte[] Content;
+            public override string FileName { get { return Name; } }
+            public override int ContentLength { get { return Content.Length; } }
+            public override void SaveAs(string filename) { File.WriteAllBytes(filename, Content); }
+        }
+
+        /// <summary>
+        /// Maps "~/" to the tests' site folder, bin/site.
+        /// </summary>
+        private class FakeServer : HttpServerUtilityBase
+        {
+            public override string MapPath(string path) { return Path.Combine(Site.Root, path.TrimStart('~', '/')); }
         }
 
         private class FakeSession : HttpSessionStateBase

@@ -14,6 +14,7 @@ namespace MiroRio.Tests
     /// </summary>
     public static class Site
     {
+        public static readonly string Root = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "site") + Path.DirectorySeparatorChar;
         public static readonly string DataDirectory = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "App_Data");
 
         static Site()
