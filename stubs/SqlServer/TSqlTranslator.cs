@@ -2,6 +2,7 @@
 // project's SQL needs: N'' literals, top n / top (expr) in any select (sub-queries and UNION arms included),
 // newid(), getdate(), datediff(day, a, b), the dbo. prefix, SCOPE_IDENTITY(), and in the schema
 // script int IDENTITY(1,1) PRIMARY KEY columns and datetime columns.
+using System;
 using System.Collections.Generic;
 using System.Text;
 using System.Text.RegularExpressions;
@@ -66,8 +67,8 @@ namespace SqlServerStandIn
             while ((m = datediff.Match(code)).Success)
             {
                 int start = m.Index + m.Length;
-                int comma = Scan(code, start, true);
-                int close = Scan(code, comma + 1, false);
+                int comma = Scan(code, start, i => code[i] == ',');
+                int close = Scan(code, comma + 1, i => false);
                 string from = code.Substring(start, comma - start);
                 string to = code.Substring(comma + 1, close - comma - 1);
                 code = code.Substring(0, m.Index) + "CAST(julianday(date(" + to + ")) - julianday(date(" + from + ")) AS INTEGER)" + code.Substring(close + 1);
@@ -95,7 +96,7 @@ namespace SqlServerStandIn
                 string count;
                 if (pos < code.Length && code[pos] == '(')
                 {
-                    int close = Scan(code, pos + 1, false);
+                    int close = Scan(code, pos + 1, i => false);
                     count = code.Substring(pos, close - pos + 1);
                     pos = close + 1;
                 }
@@ -104,7 +105,7 @@ namespace SqlServerStandIn
                     count = Regex.Match(code.Substring(pos), @"^\d+").Value;
                     pos += count.Length;
                 }
-                int end = EndOfSelect(code, pos);
+                int end = Scan(code, pos, i => code[i] == ';' || Regex.IsMatch(code.Substring(i), @"^union\b", I) && !char.IsLetterOrDigit(code[i - 1]));
                 string select = "select " + m.Groups[1].Value + code.Substring(pos, end - pos).TrimEnd() + " limit " + count;
                 if (Regex.IsMatch(code.Substring(0, m.Index), @"\bunion(\s+all)?\s*$", I) || Regex.IsMatch(code.Substring(end), @"^\s*union\b", I))
                 {
@@ -114,47 +115,20 @@ namespace SqlServerStandIn
             }
         }
 
-        private static int EndOfSelect(string code, int pos)
-        {
-            int depth = 0;
-            for (int i = pos; i < code.Length; i++)
-            {
-                char c = code[i];
-                if (c == '(')
-                {
-                    depth++;
-                }
-                else if (c == ')')
-                {
-                    if (depth == 0)
-                    {
-                        return i;
-                    }
-                    depth--;
-                }
-                else if (depth == 0 && (c == ';' || Regex.IsMatch(code.Substring(i), @"^union\b", I) && !char.IsLetterOrDigit(code[i - 1])))
-                {
-                    return i;
-                }
-            }
-            return code.Length;
-        }
-
         /// <summary>
-        /// From pos, finds the ")" that closes the current bracket (or, with comma set, the first
-        /// comma at this depth).
+        /// From pos, finds the ")" that closes the current bracket, or the first place at this
+        /// depth where stop is true.
         /// </summary>
-        private static int Scan(string code, int pos, bool comma)
+        private static int Scan(string code, int pos, Func<int, bool> stop)
         {
             int depth = 0;
             for (int i = pos; i < code.Length; i++)
             {
-                char c = code[i];
-                if (c == '(')
+                if (code[i] == '(')
                 {
                     depth++;
                 }
-                else if (c == ')')
+                else if (code[i] == ')')
                 {
                     if (depth == 0)
                     {
@@ -162,7 +136,7 @@ namespace SqlServerStandIn
                     }
                     depth--;
                 }
-                else if (comma && c == ',' && depth == 0)
+                else if (depth == 0 && stop(i))
                 {
                     return i;
                 }
