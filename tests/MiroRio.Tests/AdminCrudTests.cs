@@ -219,7 +219,7 @@ namespace MiroRio.Tests
             Assert.Equal(0, (int)Site.Json(api.Postaddfz(new TikuksClassFz { SortId = "1", Fzks_percentage = "30" }))["code"]);
             Assert.Equal(1, (int)Site.Json(api.Postaddfz(new TikuksClassFz { SortId = "2", Fzks_percentage = "21" }))["code"]);
             Assert.Equal(0, (int)Site.Json(api.Postaddfz(new TikuksClassFz { SortId = "2", Fzks_percentage = "20" }))["code"]);
-            Assert.Equal(1, (int)Site.Json(api.Postaddfz(new TikuksClassFz { SortId = "1", Fzks_percentage = "31" }))["code"]);
+            Assert.EndsWith("50.", (string)Site.Json(api.Postaddfz(new TikuksClassFz { SortId = "1", Fzks_percentage = "31" }))["msg"]);
             Assert.Equal(new[] { 30, 20 }, Get("ATikuksClass1Api/fzlist", "", api.fzlist)["data"].Select(r => (int)r["fzks_percentage"]));
 
             Assert.Equal(0, (int)Get("ATikuksClass1Api/Delete", "id=1", () => api.Delete(1))["code"]);

@@ -268,7 +268,7 @@ namespace MiroRio.ControllersApi.Admin
                         //判断是否可以抽取足够的题库
                         if (Convert.ToInt32(param.Fzks_percentage)>(50-(TikuksClassOrFzlistSumNumber- Convert.ToInt32(isselectTikuksClassOrFzInfo.Rows[0][1]))))
                         {
-                            msg = "{\"code\":1,\"msg\":\"修改分类仿真数量错误！！抽题数量需要控制到100.\"}";
+                            msg = "{\"code\":1,\"msg\":\"修改分类仿真数量错误！！抽题数量需要控制到50.\"}";
                         }
                         else {
                             paralistsys.Add(param.SortId);
