@@ -25,7 +25,8 @@ namespace SqlServerStandIn
             code = Regex.Replace(code, @"\[?\bdbo\]?\.", "", I);
             code = Regex.Replace(code, @"\bnewid\s*\(\s*\)", "random()", I);
             code = Regex.Replace(code, @"\bgetdate\s*\(\s*\)", "datetime('now','localtime')", I);
-            code = Regex.Replace(code, @"\bSCOPE_IDENTITY\s*\(\s*\)", "last_insert_rowid()", I);
+            code = Regex.Replace(code, @"\bSCOPE_IDENTITY\s*\(\s*\)", m => "(select seq from identity_seq where name = '"
+                + Regex.Match(code.Substring(0, m.Index), @"\binsert\s+into\s+\[?(\w+)", I | RegexOptions.RightToLeft).Groups[1].Value + "')", I);
             code = DateDiff(code);
             code = Top(code);
             return Regex.Replace(code, "\u0001(\\d+)\u0002", m => literals[int.Parse(m.Groups[1].Value)]);
@@ -33,12 +34,12 @@ namespace SqlServerStandIn
 
         /// <summary>
         /// Turns a CREATE TABLE script for SQL Server into one for SQLite: an IDENTITY primary key
-        /// becomes "int PRIMARY KEY" numbered by a trigger (so it reads back as Int32), and datetime
-        /// columns hold text.
+        /// becomes "int PRIMARY KEY" (so it reads back as Int32) numbered by a trigger from the
+        /// table's row in identity_seq, so that no number is given twice, and datetime columns hold text.
         /// </summary>
         public static string TranslateSchema(string script)
         {
-            StringBuilder result = new StringBuilder();
+            StringBuilder result = new StringBuilder("CREATE TABLE identity_seq (name nvarchar(128) PRIMARY KEY, seq int NOT NULL);\n");
             foreach (string part in script.Split(';'))
             {
                 string statement = Translate(Regex.Replace(part, @"\bdatetime\b", "nvarchar(50)", I));
@@ -51,9 +52,12 @@ namespace SqlServerStandIn
                 {
                     string table = Regex.Match(statement, @"CREATE\s+TABLE\s+\[?(\w+)", I).Groups[1].Value;
                     string column = identity.Groups[1].Value;
+                    string name = " WHERE name = '" + table + "'";
                     statement = statement.Replace(identity.Value, column + " int PRIMARY KEY")
+                        + ";\nINSERT INTO identity_seq VALUES ('" + table + "', 0)"
                         + ";\nCREATE TRIGGER " + table + "_identity AFTER INSERT ON " + table + " WHEN new." + column
-                        + " IS NULL BEGIN UPDATE " + table + " SET " + column + " = new.rowid WHERE rowid = new.rowid; END";
+                        + " IS NULL BEGIN UPDATE identity_seq SET seq = seq + 1" + name + "; UPDATE " + table + " SET " + column
+                        + " = (SELECT seq FROM identity_seq" + name + ") WHERE rowid = new.rowid; END";
                 }
                 result.Append(statement).Append(";\n");
             }

@@ -241,6 +241,9 @@ namespace MiroRio.Tests
             Assert.Empty(Links("AExam_TikuClass_Tikuks", 1));
             Assert.Equal(0, (int)Get("ATikuksApi/batchDelete", "idsStr=2,", () => api.batchDelete("2,"))["code"]);
             Assert.Empty(Links("AExam_TikuClass_Tikuks", 2));
+            // As on SQL Server, the deleted last question's number is not given again.
+            api.Postadd(new Tiku { TRY_SUBJECT = "fog", TRY_KEY = "A", a = "fog lamp", SortID = "6" });
+            Assert.Equal(new[] { 6 }, Links("AExam_TikuClass_Tikuks", 3));
 
             Site.Request("api/ATikuksApi/Postadd");
             Assert.Equal("", api.Postadd(new Tiku { TRY_SUBJECT = "bad", SortID = "x" }).Content.ReadAsStringAsync().Result);
