@@ -27,6 +27,8 @@ namespace MiroRio.Controllers
             {
                 return View();
             }
+            //验证码只用一次
+            Session["checkcode"] = null;
             if (validateCode == "" || validateCode == null)
             {
                 return View();
@@ -38,8 +40,8 @@ namespace MiroRio.Controllers
             else
             {
                 //检查用户名，密码是否一致
-                string loginName = userName.Trim().Replace("'", "''");
-                string passWord = DESEncrypt.Base64Encode(DESEncrypt.EncryptText(password.Trim()));
+                string loginName = (userName ?? string.Empty).Trim().Replace("'", "''");
+                string passWord = DESEncrypt.Base64Encode(DESEncrypt.EncryptText((password ?? string.Empty).Trim()));
                 sqlWhere = " AExam_MemberUser where UserName='" + loginName + "' and PassWord='" + passWord + "' and datediff(day,getdate(),Expiration)>0 ";
                 myDT = MyBll.GetDataTableToIDWhere("selectLoginMember", sqlWhere);
                 if (myDT != null && myDT.Rows.Count > 0)

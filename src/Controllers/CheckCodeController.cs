@@ -101,7 +101,10 @@ namespace MiroRio.Controllers
                     int y1 = random.Next(image.Height);
                     int y2 = random.Next(image.Height);
 
-                    g.DrawLine(new Pen(Color.Silver), x1, y1, x2, y2);
+                    using (Pen pen = new Pen(Color.Silver))
+                    {
+                        g.DrawLine(pen, x1, y1, x2, y2);
+                    }
                 }
 
                 Font font = new System.Drawing.Font("Arial", 12, (FontStyle.Bold | FontStyle.Italic));
@@ -111,6 +114,8 @@ namespace MiroRio.Controllers
 
 
                 g.DrawString(checkCode, font, brush, 2, 2);
+                font.Dispose();
+                brush.Dispose();
 
 
                 //画图片的前景噪音点

@@ -272,7 +272,7 @@ namespace MiroRio.Controllers
                     string[] item = replaces.Split(',');
                     foreach (string i in item)
                     {
-                        if (conentReplace.Contains(i))
+                        if (i != "" && conentReplace.Contains(i))
                         {
                             conentReplace = conentReplace.Replace(i, "<u>" + i + "</u>");
                         }
@@ -548,7 +548,8 @@ namespace MiroRio.Controllers
         /// 清除练习全局错题
         /// </summary>
         /// <returns></returns>
-        [HttpGet]
+        [HttpPost]
+        [ValidateAntiForgeryToken]
         public JsonResult ErrorQuestionTruncate()
         {
             string strSql = string.Empty;
@@ -587,8 +588,7 @@ namespace MiroRio.Controllers
                 strMessage = "清除失败";
             }
 
-            // GET is allowed, so this delete also runs from a plain link or a repeated page load.
-            return Json(new AjaxResult { Success = ijson, message = strMessage }, JsonRequestBehavior.AllowGet);
+            return Json(new AjaxResult { Success = ijson, message = strMessage });
         }
 
 
@@ -655,14 +655,17 @@ namespace MiroRio.Controllers
                         }
                     }
                 }
+                if (str1 == string.Empty)
+                {
+                    // 没有抽题设置时，抽题范围为空
+                    str1 = " select 0";
+                }
                 DataTable dtCount = MyBll.GetResult("select count(*) from AExam_Tiku where c='0' and d='0'");
                 // Subject 1 draws 40 questions with c and d both '0' and 60 others, 100 in total.
                 // If 40 or fewer such questions exist, it draws 100 at random from the whole bank
                 // instead.
                 if (Convert.ToInt32(dtCount.Rows[0][0]) > 40)
                 {
-                    // If no category rows remain, str1 is empty and "ID in( )" is invalid SQL,
-                    // which throws here outside any try.
                     str2 = str2 + "select top 40 * from AExam_Tiku where ID in( " + str1;
                     str2 = str2 + " ) and c='0' and d='0' order by newid()";
                     int topvalue2 = 0;
@@ -732,6 +735,10 @@ namespace MiroRio.Controllers
                             str1 = str1 + " union select top " + num + " TikuId from dbo.AExam_TikuClass_Tikuks  where ClassId=" + id + " ";
                         }
                     }
+                }
+                if (str1 == string.Empty)
+                {
+                    str1 = " select 0";
                 }
                 DataTable dtCount = MyBll.GetResult("select count(*) from AExam_Tikuks where qustType='001' ");
                 // Other subjects draw 20 of type 001, 20 of type 002 and 10 of type 003, 50 in

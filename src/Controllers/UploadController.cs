@@ -18,13 +18,21 @@ namespace MiroRio.Controllers
 
         /// <summary>
         /// Decides by the extension's MIME mapping only, not by the file's content; for example
-        /// "a.png" maps to "image/png" and passes as "image".
+        /// "a.png" maps to "image/png" and passes as "image". SVG images, which can carry script,
+        /// are refused.
         /// </summary>
         private static bool IsMediaFile(string fileName, string mediaType)
         {
             string mime = MimeMapping.GetMimeMapping(fileName);
-            return mime != null && mime.StartsWith(mediaType + "/", StringComparison.OrdinalIgnoreCase);
+            return mime != null && mime.StartsWith(mediaType + "/", StringComparison.OrdinalIgnoreCase)
+                && !mime.StartsWith("image/svg", StringComparison.OrdinalIgnoreCase);
         }
+
+        /// <summary>
+        /// Choosing a free name and saving the file happen under this lock, so two uploads with the
+        /// same name at once get different names.
+        /// </summary>
+        private static readonly object SaveLock = new object();
 
         #region...文件上传
 
@@ -37,7 +45,7 @@ namespace MiroRio.Controllers
             uploadFile upf = new uploadFile();
             try
             {
-                // With no file in the request this throws, and the catch returns the empty result.
+                // With no file in the request this throws, and the catch returns code -1.
                 HttpPostedFileBase fileupload = Request.Files[0];
 
                 // A name without a dot splits into a single part and is rejected below.
@@ -61,25 +69,26 @@ namespace MiroRio.Controllers
                 //设置物理路径
                 string sysPath = Server.MapPath("~/Upload/img/");
                 //取原文件名称
-                string sFileName = System.IO.Path.GetFileName(fileupload.FileName);
-                int iloop = 0;
-                // A name that is taken gets "_1", "_2"… added before the extension until it is
-                // free, e.g. "a.png" becomes "a_1.png".
-                while (System.IO.File.Exists(sysPath + sFileName))
+                lock (SaveLock)
                 {
-                    sFileName = System.IO.Path.GetFileNameWithoutExtension(fileupload.FileName) + "_" + (++iloop) + System.IO.Path.GetExtension(fileupload.FileName);
-                }
+                    string sFileName = System.IO.Path.GetFileName(fileupload.FileName);
+                    int iloop = 0;
+                    // A name that is taken gets "_1", "_2"… added before the extension until it is
+                    // free, e.g. "a.png" becomes "a_1.png".
+                    while (System.IO.File.Exists(sysPath + sFileName))
+                    {
+                        sFileName = System.IO.Path.GetFileNameWithoutExtension(fileupload.FileName) + "_" + (++iloop) + System.IO.Path.GetExtension(fileupload.FileName);
+                    }
 
-                _fileRelName = sFileName;
+                    _fileRelName = sFileName;
 
-                //判断是否存在该目录
-                if (!System.IO.Directory.Exists(_path))
-                {
-                    System.IO.Directory.CreateDirectory(_path);
+                    //判断是否存在该目录
+                    if (!System.IO.Directory.Exists(_path))
+                    {
+                        System.IO.Directory.CreateDirectory(_path);
+                    }
+                    fileupload.SaveAs(System.IO.Path.Combine(sysPath, _fileRelName));
                 }
-                // The check for a free name and this save are separate steps, so two uploads with
-                // the same name at once can pick the same target.
-                fileupload.SaveAs(System.IO.Path.Combine(sysPath, _fileRelName));
 
                 upf.code = 0;
                 // Path.Combine keeps the forward-slash prefix, giving a site-relative URL such as
@@ -90,7 +99,8 @@ namespace MiroRio.Controllers
             }
             catch (Exception ex)
             {
-                // On failure the reply has no code or msg set, so the client gets default values.
+                upf.code = -1;
+                upf.msg = "上传出错!请检查文件名或文件内容";
                 return Json(upf, JsonRequestBehavior.AllowGet);
             }
         }
@@ -123,21 +133,24 @@ namespace MiroRio.Controllers
                 //设置物理路径
                 string sysPath = Server.MapPath("~/Upload/mp3/");
                 //取原文件名称
-                string sFileName = System.IO.Path.GetFileName(fileupload.FileName);
-                int iloop = 0;
-                while (System.IO.File.Exists(sysPath + sFileName))
+                lock (SaveLock)
                 {
-                    sFileName = System.IO.Path.GetFileNameWithoutExtension(fileupload.FileName) + "_" + (++iloop) + System.IO.Path.GetExtension(fileupload.FileName);
-                }
+                    string sFileName = System.IO.Path.GetFileName(fileupload.FileName);
+                    int iloop = 0;
+                    while (System.IO.File.Exists(sysPath + sFileName))
+                    {
+                        sFileName = System.IO.Path.GetFileNameWithoutExtension(fileupload.FileName) + "_" + (++iloop) + System.IO.Path.GetExtension(fileupload.FileName);
+                    }
 
-                _fileRelName = sFileName;
+                    _fileRelName = sFileName;
 
-                //判断是否存在该目录
-                if (!System.IO.Directory.Exists(_path))
-                {
-                    System.IO.Directory.CreateDirectory(_path);
+                    //判断是否存在该目录
+                    if (!System.IO.Directory.Exists(_path))
+                    {
+                        System.IO.Directory.CreateDirectory(_path);
+                    }
+                    fileupload.SaveAs(System.IO.Path.Combine(sysPath, _fileRelName));
                 }
-                fileupload.SaveAs(System.IO.Path.Combine(sysPath, _fileRelName));
 
                 upf.code = 0;
                 upf.data = new UploadFileData<string>(System.IO.Path.Combine("/Upload/mp3/", _fileRelName));
@@ -146,6 +159,8 @@ namespace MiroRio.Controllers
             }
             catch (Exception ex)
             {
+                upf.code = -1;
+                upf.msg = "上传出错!请检查文件名或文件内容";
                 return Json(upf, JsonRequestBehavior.AllowGet);
             }
         }
@@ -176,21 +191,24 @@ namespace MiroRio.Controllers
                 //设置物理路径
                 string sysPath = Server.MapPath("~/Upload/mp4/");
                 //取原文件名称
-                string sFileName = System.IO.Path.GetFileName(fileupload.FileName);
-                int iloop = 0;
-                while (System.IO.File.Exists(sysPath + sFileName))
+                lock (SaveLock)
                 {
-                    sFileName = System.IO.Path.GetFileNameWithoutExtension(fileupload.FileName) + "_" + (++iloop) + System.IO.Path.GetExtension(fileupload.FileName);
-                }
+                    string sFileName = System.IO.Path.GetFileName(fileupload.FileName);
+                    int iloop = 0;
+                    while (System.IO.File.Exists(sysPath + sFileName))
+                    {
+                        sFileName = System.IO.Path.GetFileNameWithoutExtension(fileupload.FileName) + "_" + (++iloop) + System.IO.Path.GetExtension(fileupload.FileName);
+                    }
 
-                _fileRelName = sFileName;
+                    _fileRelName = sFileName;
 
-                //判断是否存在该目录
-                if (!System.IO.Directory.Exists(_path))
-                {
-                    System.IO.Directory.CreateDirectory(_path);
+                    //判断是否存在该目录
+                    if (!System.IO.Directory.Exists(_path))
+                    {
+                        System.IO.Directory.CreateDirectory(_path);
+                    }
+                    fileupload.SaveAs(System.IO.Path.Combine(sysPath, _fileRelName));
                 }
-                fileupload.SaveAs(System.IO.Path.Combine(sysPath, _fileRelName));
 
 
                 upf.code = 0;
@@ -200,6 +218,8 @@ namespace MiroRio.Controllers
             }
             catch (Exception ex)
             {
+                upf.code = -1;
+                upf.msg = "上传出错!请检查文件名或文件内容";
                 return Json(upf, JsonRequestBehavior.AllowGet);
             }
         }

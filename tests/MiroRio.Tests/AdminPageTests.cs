@@ -80,7 +80,9 @@ namespace MiroRio.Tests
             Assert.Equal(-1, Upload("note.txt", u => u.ExportFile()).code);
             Assert.Equal(-1, Upload("a.png", u => u.ExportFilevoice()).code);
             Assert.Equal(-1, Upload("b.mp3", u => u.ExportFilevideo()).code);
-            Assert.Null(((uploadFile)browser.Open(new UploadController()).ExportFile().Data).msg);
+            Assert.Equal(-1, Upload("x.svg", u => u.ExportFile()).code);
+            Assert.Equal(new[] { -1, -1, -1 }, new System.Func<UploadController, JsonResult>[] { u => u.ExportFile(), u => u.ExportFilevoice(), u => u.ExportFilevideo() }
+                .Select(a => ((uploadFile)a(new Browser().Open(new UploadController())).Data).code));
         }
     }
 }

@@ -73,15 +73,22 @@ namespace MiroRio.Tests
             Site.Request("api/AMemberApi/Postadd");
             new AMemberApiController().Postadd(new MemberUser { UserName = "stu1", PassWord = "pw", Subject = "1", Expiration = "2099-01-01" });
             new AMemberApiController().Postadd(new MemberUser { UserName = "old", PassWord = "pw", Subject = "1", Expiration = "2000-01-01" });
-            browser.Session["checkcode"] = "AB3CD";
+            System.Func<string, string, string, ActionResult> login = (user, password, code) =>
+            {
+                browser.Session["checkcode"] = "AB3CD";
+                return browser.Open(new AccountController()).Login(user, password, code);
+            };
 
-            Assert.IsType<ViewResult>(browser.Open(new AccountController()).Login("stu1", "pw", "XXXXX"));
-            Assert.IsType<ViewResult>(browser.Open(new AccountController()).Login("stu1", "pw", ""));
-            Assert.IsType<ViewResult>(browser.Open(new AccountController()).Login("stu1", "bad", "AB3CD"));
-            Assert.IsType<ViewResult>(browser.Open(new AccountController()).Login("old", "pw", "AB3CD"));
+            Assert.IsType<ViewResult>(login("stu1", "pw", "XXXXX"));
+            Assert.IsType<ViewResult>(login("stu1", "pw", ""));
+            Assert.IsType<ViewResult>(login("old", "pw", "AB3CD"));
+            Assert.IsType<ViewResult>(login(null, null, "AB3CD"));
+            Assert.IsType<ViewResult>(login("stu1", "bad", "AB3CD"));
+            // The code is used up by the failed try.
+            Assert.IsType<ViewResult>(browser.Open(new AccountController()).Login("stu1", "pw", "AB3CD"));
             Assert.Null(browser.Session["uid"]);
 
-            RedirectResult home = (RedirectResult)browser.Open(new AccountController()).Login("stu1", "pw", "ab3cd");
+            RedirectResult home = (RedirectResult)login("stu1", "pw", "ab3cd");
             Assert.Equal("/Home/Index", home.Url);
             Assert.Equal(1, browser.Session["uid"]);
             Assert.Equal("1", browser.Session["subject"].ToString());
@@ -201,6 +208,9 @@ namespace MiroRio.Tests
             Answer(3, false);
             Assert.Equal(new[] { "1", "3" }, Numbers(browser.Open(new QuestionController()).GlobalErrorQuestionReDo()).OrderBy(s => s));
 
+            QuestionController linked = browser.Open(new QuestionController());
+            Assert.False(linked.ActionInvoker.InvokeAction(linked.ControllerContext, "ErrorQuestionTruncate"));
+            Assert.Equal(2, Numbers(browser.Open(new QuestionController()).GlobalErrorQuestionReDo()).Length);
             JsonResult cleared = browser.Open(new QuestionController()).ErrorQuestionTruncate();
             Assert.Equal(1, ((AjaxResult)cleared.Data).Success);
             Assert.Empty(Numbers(browser.Open(new QuestionController()).GlobalErrorQuestionReDo()));
