@@ -50,16 +50,18 @@ namespace MiroRio.Tests
         }
 
         [Fact]
-        public void SecondPageSkipsTheFirstPageRows()
+        public void SecondPageSkipsTheFirstPageRowsOfTheFilteredList()
         {
-            for (int i = 0; i < 3; i++)
+            foreach (string name in new[] { "admin", "admin", "zed" })
             {
                 Site.Request("api/ALoginApi/Post");
-                new ALoginApiController().Post(new AdminLogin { username = "admin", password = "wrong" + i });
+                new ALoginApiController().Post(new AdminLogin { username = name, password = "wrong" });
             }
-            Site.Request("api/AManagerLogApi/list", "page=2&limit=2");
+            Site.Request("api/AManagerLogApi/list", "page=1&limit=1&sortName=adm");
+            Assert.Equal(new[] { 2 }, Site.Json(new AManagerLogApiController().list())["data"].Select(r => (int)r["id"]));
+            Site.Request("api/AManagerLogApi/list", "page=2&limit=1&sortName=adm");
             JObject page = Site.Json(new AManagerLogApiController().list());
-            Assert.Equal(3, (int)page["count"]);
+            Assert.Equal(2, (int)page["count"]);
             Assert.Equal(new[] { 1 }, page["data"].Select(r => (int)r["id"]));
         }
     }

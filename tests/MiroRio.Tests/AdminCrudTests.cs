@@ -29,6 +29,14 @@ namespace MiroRio.Tests
             return list["data"].Select(r => (int)r["id"]).ToArray();
         }
 
+        /// <summary>
+        /// The ids on pages 1 and 2 of a filtered list, one row a page.
+        /// </summary>
+        private static int[] TwoPages(string path, string filter, System.Func<System.Net.Http.HttpResponseMessage> call, string id = "id")
+        {
+            return new[] { 1, 2 }.SelectMany(p => Get(path, "page=" + p + "&limit=1&" + filter, call)["data"].Select(r => (int)r[id])).ToArray();
+        }
+
         private static int[] Links(string table, int tikuId)
         {
             DataTable dt = new BaseService().GetResult("select ClassId from " + table + " where TikuId=" + tikuId + " order by ClassId");
@@ -49,9 +57,13 @@ namespace MiroRio.Tests
             Assert.Equal(0, (int)Site.Json(new ALoginApiController().Post(new AdminLogin { username = "bobby", password = "new" }))["code"]);
             JObject found = Get("AManagerApi/list", "page=1&limit=10&manageName=bob", api.list);
             Assert.Equal(new[] { "bobby" }, found["data"].Select(r => (string)r["manageName"]));
+            Site.Request("api/AManagerApi/Postadd");
+            api.Postadd(new AdminUser { ManageName = "eve", ManagePwd = "a", ReManagePwd = "a" });
+            Assert.Equal(new[] { 3, 1 }, TwoPages("AManagerApi/list", "manageName=a", api.list, "manageID"));
+            Assert.Equal(2, (int)Get("AManagerApi/list", "page=1&limit=1&manageName=a", api.list)["count"]);
 
             Assert.Equal(0, (int)Get("AManagerApi/Delete", "id=3", () => api.Delete(3))["code"]);
-            Assert.Equal(0, (int)Get("AManagerApi/batchDelete", "idsStr=1,2,", () => api.batchDelete("1,2,"))["code"]);
+            Assert.Equal(0, (int)Get("AManagerApi/batchDelete", "idsStr=1,2,4,", () => api.batchDelete("1,2,4,"))["code"]);
             Assert.Empty(Get("AManagerApi/list", "page=1&limit=10", api.list)["data"]);
         }
 
@@ -84,7 +96,9 @@ namespace MiroRio.Tests
             JObject men = Get("AMemberApi/list", "page=1&limit=10&sex=男", api.list);
             Assert.Equal(new[] { 2, 1 }, Ids(men));
             Assert.Equal("edited", (string)men["data"][0]["remarks"]);
-            Assert.Equal(new[] { 1 }, Ids(Get("AMemberApi/list", "page=2&limit=1&userName=stu", api.list)));
+            Site.Request("api/AMemberApi/Postadd");
+            api.Postadd(new MemberUser { UserName = "stu3", PassWord = "p", Sex = "女", Subject = "1", Expiration = "2099-01-01" });
+            Assert.Equal(new[] { 2, 1 }, TwoPages("AMemberApi/list", "sex=男", api.list));
 
             Assert.Equal(0, (int)Get("AMemberApi/Delete", "id=1", () => api.Delete(1))["code"]);
             Assert.Equal(1, (int)Get("AMemberApi/Delete", "id=1", () => api.Delete(1))["code"]);
@@ -115,14 +129,15 @@ namespace MiroRio.Tests
         public void MemberLoginLogIsListedAndDeleted()
         {
             Site.Request("Account/Login");
-            for (int i = 0; i < 3; i++)
+            foreach (string name in new[] { "stu0", "stu1", "zed" })
             {
-                new AccountController().AddMemberUserLog(new MemberUserLoginLog { UserID = 1, UserName = "stu" + i, IsSucceed = "ok" }, new BaseService());
+                new AccountController().AddMemberUserLog(new MemberUserLoginLog { UserID = 1, UserName = name, IsSucceed = "ok" }, new BaseService());
             }
             AMemberApiController api = new AMemberApiController();
+            Assert.Equal(new[] { 2, 1 }, TwoPages("AMemberApi/Loglist", "sortName=stu", api.Loglist));
             Assert.Equal(0, (int)Get("AMemberApi/MemberLogdel", "id=1", () => api.MemberLogdel(1))["code"]);
             Assert.Equal(0, (int)Get("AMemberApi/MemberLogbatchdel", "idsStr=2,", () => api.MemberLogbatchdel("2,"))["code"]);
-            Assert.Equal(new[] { 3 }, Ids(Get("AMemberApi/Loglist", "page=1&limit=10&sortName=stu", api.Loglist)));
+            Assert.Equal(new[] { 3 }, Ids(Get("AMemberApi/Loglist", "page=1&limit=10", api.Loglist)));
         }
 
         [Fact]

@@ -12,6 +12,7 @@ namespace Angel.DAL.BaseDAL
         {
             // 管理员
             { "selectManager", "select ManageID, ManageName, ManageLevel, LastTime, LastIP from" },
+            { "selectcountManager", "select count(*) as total from" },
             { "selectLoginManager", "select ManageID, ManageName from AExam_Admin" },
             { "insertManager", "insert into AExam_Admin (ManageName, ManagePwd, ManageLevel, LastTime, LastIP) values (@p0, @p1, @p2, @p3, @p4)" },
             { "updataManager", "update AExam_Admin set ManageName=@p1, ManagePwd=@p2 where ManageID=@p0" },

@@ -57,7 +57,7 @@ namespace MiroRio.ControllersApi.Admin
                     HttpContext.Current.Response.AppendCookie(cookie);
                     AddManagerLog(param);
 
-                    rsmsg = "{\"code\":0,\"msg\":\"" + "用户登录成功" + adminuser.username + "\"}";
+                    rsmsg = "{\"code\":0,\"msg\":\"" + "用户登录成功" + HttpUtility.JavaScriptStringEncode(adminuser.username) + "\"}";
                 }
                 else
                 {
@@ -75,7 +75,7 @@ namespace MiroRio.ControllersApi.Admin
             }
             catch (Exception ex)
             {
-                rsmsg = "";
+                rsmsg = "{\"code\":1,\"msg\":\"" + "用户登录错误！！" + "\"}";
                 FileLog.WriteLog("Error：调用MiroRio.ControllersApi.Admin/ALoginApiController/Post([FromBody]AdminLogin adminuser)方法," + ex.ToString());
             }
             return GetJSONMessage(rsmsg);

@@ -33,9 +33,9 @@ namespace MiroRio.ControllersApi.Admin
             string qstr = " ";
             if (manageName != "") { qstr += " and ManageName like'%" + manageName + "%'"; }
             if (lastIP != "") { qstr += " and LastIP like'%" + lastIP + "%'"; }
-            string pname = " (select top " + limit + " * from AExam_Admin where ManageID not in (select top ((" + page + "-1)*" + limit + ") ManageID from AExam_Admin) " + qstr + ") as b order by ManageID desc";
+            string pname = " (select top " + limit + " * from AExam_Admin where ManageID not in (select top ((" + page + "-1)*" + limit + ") ManageID from AExam_Admin where 1=1 " + qstr + " order by ManageID desc) " + qstr + " order by ManageID desc) as b order by ManageID desc";
             DataTable dt = MyBll.GetDataTableToIDWhere("selectManager", pname);
-            int count = dt.Rows.Count;
+            string count = MyBll.GetDataTableToIDWhere("selectcountManager", " AExam_Admin where 1=1 " + qstr).Rows[0]["total"].ToString();
             return GetJSONMessage("{\"code\":0,\"msg\": \"查询用户成功\",\"data\":" + ToJson(dt) + ",\"count\": " + count + "}");
         }
         /// <summary>
@@ -83,7 +83,7 @@ namespace MiroRio.ControllersApi.Admin
             }
             catch (Exception ex)
             {
-                rsmsg = "";
+                rsmsg = "{\"code\":1,\"msg\":\"" + "添加管理员错误！！" + "\"}";
                 FileLog.WriteLog("Error：调用MiroRio.ControllersApi.Admin/AUserApiController/Postadd([FromBody]AdminUser param)方法," + ex.ToString());
             }
             return GetJSONMessage(rsmsg);
@@ -121,7 +121,7 @@ namespace MiroRio.ControllersApi.Admin
             }
             catch (Exception ex)
             {
-                rsmsg = "";
+                rsmsg = "{\"code\":1,\"msg\":\"" + "修改管理员错误！！" + "\"}";
                 FileLog.WriteLog("Error：调用MiroRio.ControllersApi.Admin/AUserApiController/PostEdit([FromBody]AdminUser param)方法," + ex.ToString());
             }
             return GetJSONMessage(rsmsg);
@@ -156,7 +156,7 @@ namespace MiroRio.ControllersApi.Admin
             }
             catch (Exception ex)
             {
-                rsmsg = "";
+                rsmsg = "{\"code\":1,\"msg\":\"" + "删除管理员错误！！" + "\"}";
                 FileLog.WriteLog("Error：调用MiroRio.ControllersApi.Admin/AUserApiController/Delete(int id)方法," + ex.ToString());
             }
             return GetJSONMessage(rsmsg);
@@ -190,7 +190,7 @@ namespace MiroRio.ControllersApi.Admin
             }
             catch (Exception ex)
             {
-                rsmsg = "";
+                rsmsg = "{\"code\":1,\"msg\":\"" + "删除管理员错误！！" + "\"}";
                 FileLog.WriteLog("Error：调用MiroRio.ControllersApi.Admin/AUserApiController/Delete(int id)方法," + ex.ToString());
             }
             return GetJSONMessage(rsmsg);

@@ -40,7 +40,7 @@ namespace MiroRio.ControllersApi.Admin
                 sqlBuilder += " and UserName like'%" + sortName + "%'";
                 sqlCount += " and UserName like'%" + sortName + "%'";
             }
-            string sql = " (select top " + limit + " * from AExam_Admin_loginlog where ID not in (select top ((" + page + "-1)*" + limit + ") ID from AExam_Admin_loginlog order by ID desc) " + sqlBuilder + ") as b order by ID desc";
+            string sql = " (select top " + limit + " * from AExam_Admin_loginlog where ID not in (select top ((" + page + "-1)*" + limit + ") ID from AExam_Admin_loginlog where 1=1 " + sqlBuilder + " order by ID desc) " + sqlBuilder + " order by ID desc) as b order by ID desc";
 
             DataTable dt = MyBll.GetDataTableToIDWhere("selectManagerLog", sql);
 
@@ -78,7 +78,7 @@ namespace MiroRio.ControllersApi.Admin
             }
             catch (Exception ex)
             {
-                msg = "";
+                msg = "{\"code\":1,\"msg\":\"删除信息错误！！\"}";
                 Angel.Common.FileLog.WriteLog("Error：调用MiroRio.ControllersApi.Admin/AManagerLogApiController/Delete(int id)方法," + ex.ToString());
             }
             return this.GetJSONMessage(msg);
@@ -114,7 +114,7 @@ namespace MiroRio.ControllersApi.Admin
             }
             catch (Exception ex)
             {
-                msg = "";
+                msg = "{\"code\":1,\"msg\":\"删除信息错误！！\"}";
                 Angel.Common.FileLog.WriteLog("Error：调用MiroRio.ControllersApi.Admin/AManagerLogApiController/Delete(int id)方法," + ex.ToString());
             }
             return this.GetJSONMessage(msg);

@@ -43,7 +43,7 @@ namespace MiroRio.ControllersApi.Admin
             }
             #endregion
 
-            string sWhereIdIn = " (select top " + limit + " * from AExam_MemberUser where ID not in (select top ((" + page + "-1)*" + limit + ") ID from AExam_MemberUser order by ID desc) " + sWhere + ") as b order by ID desc";
+            string sWhereIdIn = " (select top " + limit + " * from AExam_MemberUser where ID not in (select top ((" + page + "-1)*" + limit + ") ID from AExam_MemberUser where 1=1 " + sWhere + " order by ID desc) " + sWhere + " order by ID desc) as b order by ID desc";
             DataTable dt = MyBll.GetDataTableToIDWhere("selectMemberUser", sWhereIdIn);
             string strcount = MyBll.GetDataTableToIDWhere("selectMemberUsertotalCount", sWhereCount).Rows[0]["total"].ToString();
             return GetJSONMessage("{\"code\":0,\"msg\": \"查询会员成功\",\"data\":" + ToJson(dt) + ",\"count\": " + strcount + "}");
@@ -75,7 +75,7 @@ namespace MiroRio.ControllersApi.Admin
                 tlist = null;
                 FileLog.WriteLog("Error：调用MiroRio.ControllersApi.Admin/AMemberApiController/listclasstree方法," + ex.ToString());
             }
-            return GetJSONMessage("{\"code\":0,\"msg\": \"查询题库分类\",\"data\":" + ToJson(tlist) + "}");
+            return GetJSONMessage("{\"code\":" + (tlist == null ? 1 : 0) + ",\"msg\": \"查询题库分类\",\"data\":" + ToJson(tlist) + "}");
         }
         /// <summary>
         /// 添加会员
@@ -125,7 +125,7 @@ namespace MiroRio.ControllersApi.Admin
                 }
                 catch (Exception ex)
                 {
-                    jsonstr = "";
+                    jsonstr = "{\"code\":1,\"msg\":\"添加会员错误！！\"}";
                     FileLog.WriteLog("Error：调用MiroRio.ControllersApi.Admin/AMemberApiController/Postadd([FromBody]AdminUser param)方法," + ex.ToString());
                 }
             
@@ -242,7 +242,7 @@ namespace MiroRio.ControllersApi.Admin
                 }
                 catch (Exception ex)
                 {
-                    jsonstr = "";
+                    jsonstr = "{\"code\":1,\"msg\":\"修改会员错误！！\"}";
                     FileLog.WriteLog("Error：调用MiroRio.ControllersApi.Admin/AMemberApiController/PostEdit([FromBody]AdminUser param)方法," + ex.ToString());
                 }
            
@@ -278,7 +278,7 @@ namespace MiroRio.ControllersApi.Admin
             }
             catch (Exception ex)
             {
-                jsonstr = "";
+                jsonstr = "{\"code\":1,\"msg\":\"删除会员错误！！\"}";
                 FileLog.WriteLog("Error：调用MiroRio.ControllersApi.Admin/AMemberApiController/Delete(int id)方法," + ex.ToString());
             }
             
@@ -313,7 +313,7 @@ namespace MiroRio.ControllersApi.Admin
             }
             catch (Exception ex)
             {
-                jsonstr = "";
+                jsonstr = "{\"code\":1,\"msg\":\"删除会员错误！！\"}";
                 FileLog.WriteLog("Error：调用MiroRio.ControllersApi.Admin/AMemberApiController/Delete(int id)方法," + ex.ToString());
             }
 
@@ -346,7 +346,7 @@ namespace MiroRio.ControllersApi.Admin
             }
             #endregion
 
-            string sWhereIdIn = " (select top " + limit + " * from AExam_MemberUser_loginlog where ID not in (select top ((" + page + "-1)*" + limit + ") ID from AExam_MemberUser_loginlog order by ID desc) " + sWhere + ") as b order by ID desc";
+            string sWhereIdIn = " (select top " + limit + " * from AExam_MemberUser_loginlog where ID not in (select top ((" + page + "-1)*" + limit + ") ID from AExam_MemberUser_loginlog where 1=1 " + sWhere + " order by ID desc) " + sWhere + " order by ID desc) as b order by ID desc";
             DataTable dt = MyBll.GetDataTableToIDWhere("selectMemberUserLog", sWhereIdIn);
             string strcount = MyBll.GetDataTableToIDWhere("selectcountMemberUserLog", sWhereCount).Rows[0]["total"].ToString();
             return GetJSONMessage("{\"code\":0,\"msg\": \"查询会员登录日志成功\",\"data\":" + ToJson(dt) + ",\"count\": " + strcount + "}");
@@ -380,7 +380,7 @@ namespace MiroRio.ControllersApi.Admin
             }
             catch (Exception ex)
             {
-                jsonstr = "";
+                jsonstr = "{\"code\":1,\"msg\":\"删除信息错误！！\"}";
                 FileLog.WriteLog("Error：调用MiroRio.ControllersApi.Admin/AMemberApiController/MemberLogdel(int id)方法," + ex.ToString());
             }
 
@@ -415,7 +415,7 @@ namespace MiroRio.ControllersApi.Admin
             }
             catch (Exception ex)
             {
-                jsonstr = "";
+                jsonstr = "{\"code\":1,\"msg\":\"删除信息错误！！\"}";
                 FileLog.WriteLog("Error：调用MiroRio.ControllersApi.Admin/AMemberApiController/MemberLogbatchdel(int id)方法," + ex.ToString());
             }
 

@@ -44,12 +44,8 @@ namespace MiroRio.ControllersApi.Admin
 
             JsonSerializerSettings setting = new JsonSerializerSettings();
             setting.ContractResolver = new CamelCasePropertyNamesContractResolver();
-            JsonConvert.DefaultSettings = new Func<JsonSerializerSettings>(() =>
-            {
-                setting.DateFormatHandling = Newtonsoft.Json.DateFormatHandling.MicrosoftDateFormat;
-                setting.DateFormatString = "yyyy-MM-dd HH:mm:ss";
-                return setting;
-            });
+            setting.DateFormatHandling = Newtonsoft.Json.DateFormatHandling.MicrosoftDateFormat;
+            setting.DateFormatString = "yyyy-MM-dd HH:mm:ss";
             jsonStr = JsonConvert.SerializeObject(o, Newtonsoft.Json.Formatting.None, setting);
             return jsonStr;
         }
