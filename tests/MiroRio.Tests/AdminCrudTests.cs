@@ -148,13 +148,15 @@ namespace MiroRio.Tests
             api.Postadd(new TikuClass { SortName = "a", ViewFlag = "1", ParentID = "0", Sequence = "1", show = "x" });
             api.Postadd(new TikuClass { SortName = "b", ViewFlag = "1", ParentID = "0", Sequence = "2", show = "x" });
             api.Postadd(new TikuClass { SortName = "c", ViewFlag = "1", ParentID = "1", Sequence = "1", show = "x" });
+            api.Postadd(new TikuClass { SortName = "d", ViewFlag = "1", ParentID = "0", Sequence = "3", show = "z" });
+            Assert.Equal(new[] { 2, 1 }, TwoPages("ATikuClassApi/list", "show=x", api.list));
             Assert.Equal(0, (int)Site.Json(api.PostEdit(new TikuClass { ID = "2", SortName = "bb", ViewFlag = "1", ParentID = "0", Sequence = "2", show = "y" }))["code"]);
 
             JObject list = Get("ATikuClassApi/list", "page=1&limit=10&show=y", api.list);
             Assert.Equal(new[] { 2 }, Ids(list));
             Assert.Equal(new[] { 3 }, Ids(Get("ATikuClassApi/getClassList", "", api.getClassList)));
             Assert.Equal(0, (int)Get("ATikuClassApi/Delete", "id=2", () => api.Delete(2))["code"]);
-            Assert.Equal(0, (int)Get("ATikuClassApi/batchDelete", "idsStr=1,", () => api.batchDelete("1,"))["code"]);
+            Assert.Equal(0, (int)Get("ATikuClassApi/batchDelete", "idsStr=1,4,", () => api.batchDelete("1,4,"))["code"]);
             Assert.Equal(0, (int)Get("ATikuClassApi/list", "page=1&limit=10", api.list)["count"]);
         }
 
@@ -170,6 +172,12 @@ namespace MiroRio.Tests
             Assert.Equal(0, (int)Get("ATikuClass1Api/Delete", "id=1", () => api.Delete(1))["code"]);
             Assert.Equal(0, (int)Get("ATikuClass1Api/batchDelete", "idsStr=2,x,", () => api.batchDelete("2,x,"))["code"]);
             Assert.Equal(0, (int)Get("ATikuClass1Api/list", "page=1&limit=10", api.list)["count"]);
+            Site.Request("api/ATikuClass1Api/Postadd");
+            foreach (string show in new[] { "s", "s", "z" })
+            {
+                api.Postadd(new TikuClass { SortName = "c", ViewFlag = "1", ParentID = "9", Sequence = "1", show = show });
+            }
+            Assert.Equal(new[] { 4, 3 }, TwoPages("ATikuClass1Api/list", "show=s", api.list));
         }
 
         [Fact]
@@ -204,6 +212,14 @@ namespace MiroRio.Tests
             Assert.Empty(Links("AExam_TikuClass_Tiku", 1));
             Assert.Equal(0, (int)Get("ATikuApi/batchDelete", "idsStr=2,", () => api.batchDelete("2,"))["code"]);
             Assert.Empty(Links("AExam_TikuClass_Tiku", 2));
+
+            Site.Request("api/ATikuApi/Postadd");
+            Assert.Equal(0, (int)Site.Json(api.Postadd(new Tiku { TRY_SUBJECT = "p", TRY_KEY = "A", SortID = "" }))["code"]);
+            api.Postadd(new Tiku { TRY_SUBJECT = "p", TRY_KEY = "A", SortID = "5" });
+            api.Postadd(new Tiku { TRY_SUBJECT = "q", TRY_KEY = "A", SortID = "5" });
+            Assert.Equal(0, (int)Site.Json(api.PostEdit(new Tiku { ID = "4", TRY_SUBJECT = "p", TRY_KEY = "A", SortID = "x" }))["code"]);
+            Assert.Empty(Links("AExam_TikuClass_Tiku", 4));
+            Assert.Equal(new[] { 4, 3 }, TwoPages("ATikuApi/list", "sortName=p", api.list));
         }
 
         [Fact]
@@ -218,6 +234,12 @@ namespace MiroRio.Tests
             Assert.Equal(0, (int)Get("ATikuksClassApi/Delete", "id=2", () => api.Delete(2))["code"]);
             Assert.Equal(0, (int)Get("ATikuksClassApi/batchDelete", "idsStr=1,", () => api.batchDelete("1,"))["code"]);
             Assert.Equal(0, (int)Get("ATikuksClassApi/list", "page=1&limit=10", api.list)["count"]);
+            Site.Request("api/ATikuksClassApi/Postadd");
+            foreach (string show in new[] { "s", "s", "z" })
+            {
+                api.Postadd(new TikuksClass { SortName = "c", ViewFlag = "1", ParentID = "0", Sequence = "1", show = show });
+            }
+            Assert.Equal(new[] { 4, 3 }, TwoPages("ATikuksClassApi/list", "show=s", api.list));
         }
 
         [Fact]
@@ -239,6 +261,12 @@ namespace MiroRio.Tests
 
             Assert.Equal(0, (int)Get("ATikuksClass1Api/Delete", "id=1", () => api.Delete(1))["code"]);
             Assert.Equal(0, (int)Get("ATikuksClass1Api/batchDelete", "idsStr=2,", () => api.batchDelete("2,"))["code"]);
+            Site.Request("api/ATikuksClass1Api/Postadd");
+            foreach (string show in new[] { "s", "s", "z" })
+            {
+                api.Postadd(new TikuksClass { SortName = "c", ViewFlag = "1", ParentID = "9", Sequence = "1", show = show });
+            }
+            Assert.Equal(new[] { 4, 3 }, TwoPages("ATikuksClass1Api/list", "show=s", api.list));
         }
 
         [Fact]
@@ -259,11 +287,16 @@ namespace MiroRio.Tests
             // As on SQL Server, the deleted last question's number is not given again.
             api.Postadd(new Tiku { TRY_SUBJECT = "fog", TRY_KEY = "A", a = "fog lamp", SortID = "6" });
             Assert.Equal(new[] { 6 }, Links("AExam_TikuClass_Tikuks", 3));
+            api.PostEdit(new Tiku { ID = "3", TRY_SUBJECT = "fog", TRY_KEY = "A", SortID = "7,x" });
+            Assert.Equal(new[] { 6 }, Links("AExam_TikuClass_Tikuks", 3));
 
             Site.Request("api/ATikuksApi/Postadd");
-            Assert.Equal("", api.Postadd(new Tiku { TRY_SUBJECT = "bad", SortID = "x" }).Content.ReadAsStringAsync().Result);
+            Assert.Equal(1, (int)Site.Json(api.Postadd(new Tiku { TRY_SUBJECT = "bad", SortID = "x" }))["code"]);
             string log = System.IO.File.ReadAllText(System.IO.Directory.GetFiles(System.IO.Path.Combine(Site.DataDirectory, "Log")).Max());
             Assert.Contains("ATikuksApiController/Postadd", log);
+            api.Postadd(new Tiku { TRY_SUBJECT = "fog", SortID = "6" });
+            api.Postadd(new Tiku { TRY_SUBJECT = "ice", SortID = "6" });
+            Assert.Equal(new[] { 5, 3 }, TwoPages("ATikuksApi/list", "sortName=fog", api.list));
         }
 
         [Fact]

@@ -48,11 +48,11 @@ namespace MiroRio.ControllersApi.Admin
                 sqlid = sqlid + " and (a like'%" + show + "%' or b like'%" + show + "%' or c like'%" + show + "%'"
                    + "or d like'%" + show + "%') ";
             }
-            // Unlike the category lists, there is no ParentID filter here. The skip subquery still
-            // ignores the text filters.
+            // Unlike the category lists, there is no ParentID filter here. The skip subquery takes
+            // the same text filters and order as the page.
             string sql = " (select top " + limit + " * from AExam_Tiku where" 
-                        + " ID not in (select top ((" + page + "-1)*" + limit + ") ID from AExam_Tiku order by ID desc) "
-            + textSql + ") as b order by ID desc ";
+                        + " ID not in (select top ((" + page + "-1)*" + limit + ") ID from AExam_Tiku where 1=1 " + textSql + " order by ID desc) "
+            + textSql + " order by ID desc) as b order by ID desc ";
             DataTable dt = MyBll.GetDataTableToIDWhere("selectTiku_one", sql);
             string sumtotal = MyBll.GetDataTableToIDWhere("selectcountTiku_one", sqlid).Rows[0]["total"].ToString();
             return GetJSONMessage("{\"code\":0,\"msg\": \"查询会员成功\",\"data\":" + ToJson(dt) + ",\"count\": " + sumtotal + "}");
@@ -166,14 +166,18 @@ namespace MiroRio.ControllersApi.Admin
                 if(insertString == string.Empty)
                 {
                     // Builds "(class,tiku)" tuples. For example, classes 3 and 8 for question 12
-                    // give "(3,12),(8,12)". If no entry parses, this becomes "VALUES " with no
-                    // tuples.
+                    // give "(3,12),(8,12)".
                     insertString = insertString + "("+classID+ "," + tikuID + ")";
                 }
                 else
                 {
                     insertString = insertString + ",(" + classID + "," + tikuID + ")";
                 }
+            }
+            // 没有可用的分类ID时不插入
+            if (insertString == string.Empty)
+            {
+                return;
             }
             List<Object> insertParam = new List<object>();
             Dictionary<string, List<Object>> dic = new Dictionary<string, List<Object>>();
@@ -277,7 +281,7 @@ namespace MiroRio.ControllersApi.Admin
             }
             catch (Exception ex)
             {
-                back = "";
+                back = "{\"code\":1,\"msg\":\"修改题库错误！！\"}";
                 FileLog.WriteLog("Error：调用MiroRio.ControllersApi.Admin/ATikuApiController/PostEdit([FromBody]AdminUser param)方法," + ex.ToString());
             }
             return GetJSONMessage(back);
@@ -316,7 +320,7 @@ namespace MiroRio.ControllersApi.Admin
             }
             catch (Exception ex)
             {
-                back = "";
+                back = "{\"code\":1,\"msg\":\"删除信息错误！！\"}";
                 FileLog.WriteLog("Error：调用MiroRio.ControllersApi.Admin/ATikuApiController/Delete(int id)方法," + ex.ToString());
             }
             return GetJSONMessage(back);
@@ -355,7 +359,7 @@ namespace MiroRio.ControllersApi.Admin
             }
             catch (Exception ex)
             {
-                back = "";
+                back = "{\"code\":1,\"msg\":\"删除信息错误！！\"}";
                 FileLog.WriteLog("Error：调用MiroRio.ControllersApi.Admin/ATikuApiController/Delete(int id)方法," + ex.ToString());
             }
             return GetJSONMessage(back);

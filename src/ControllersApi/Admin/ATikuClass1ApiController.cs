@@ -50,10 +50,10 @@ namespace MiroRio.ControllersApi.Admin
                 sqlid = sqlid + " and show like'%" + show + "%'";
             }
             // Paging skips the first (page-1)*limit IDs in descending order, then takes limit
-            // rows. For example, page 3 and limit 10 skip 20 IDs. The skip subquery ignores the
-            // filters, so a filtered page can come back short.
-            string sql = " (select top " + limit + " * from AExam_TikuClass where ParentID <> 0 and ID not in (select top ((" + page + "-1)*" + limit + ") ID from AExam_TikuClass where ParentID <> 0 order by ID desc) "
-                + textSql + ") as b order by ID desc";
+            // rows. For example, page 3 and limit 10 skip 20 IDs. The skip subquery takes the same
+            // filters and order as the page.
+            string sql = " (select top " + limit + " * from AExam_TikuClass where ParentID <> 0 and ID not in (select top ((" + page + "-1)*" + limit + ") ID from AExam_TikuClass where ParentID <> 0 " + textSql + " order by ID desc) "
+                + textSql + " order by ID desc) as b order by ID desc";
             DataTable dt = MyBll.GetDataTableToIDWhere("selectTikuClass", sql);
             // The count query must return one row with a "total" column, or Rows[0] throws.
             string sumtotal = MyBll.GetDataTableToIDWhere("selectcountTikuClass", sqlid).Rows[0]["total"].ToString();
@@ -142,7 +142,7 @@ namespace MiroRio.ControllersApi.Admin
             }
             catch (Exception ex)
             {
-                back = "";
+                back = "{\"code\":1,\"msg\":\"修改分类错误！！\"}";
                 FileLog.WriteLog("Error：调用MiroRio.ControllersApi.Admin/ATikuClassApiController/PostEdit([FromBody]AdminUser param)方法," + ex.ToString());
             }
             return GetJSONMessage(back);
@@ -179,7 +179,7 @@ namespace MiroRio.ControllersApi.Admin
             }
             catch (Exception ex)
             {
-                back = "";
+                back = "{\"code\":1,\"msg\":\"删除分类错误！！\"}";
                 FileLog.WriteLog("Error：调用MiroRio.ControllersApi.Admin/ATikuClassApiController/Delete(int id)方法," + ex.ToString());
             }
             return GetJSONMessage(back);
@@ -217,7 +217,7 @@ namespace MiroRio.ControllersApi.Admin
             }
             catch (Exception ex)
             {
-                back = "";
+                back = "{\"code\":1,\"msg\":\"删除分类错误！！\"}";
                 FileLog.WriteLog("Error：调用MiroRio.ControllersApi.Admin/ATikuClassApiController/Delete(int id)方法," + ex.ToString());
             }
             return GetJSONMessage(back);
@@ -307,15 +307,13 @@ namespace MiroRio.ControllersApi.Admin
                 }
                 else
                 {
-                    // This failure still returns code 0, so clients cannot tell it apart from
-                    // success by the code alone.
-                    back = "{\"code\":0,\"msg\":\"添加分类仿真数量失败！请输入抽取数量小于等于100的数据。\"}";
+                    back = "{\"code\":1,\"msg\":\"添加分类仿真数量失败！请输入抽取数量小于等于100的数据。\"}";
                 }
 
             }
             catch (Exception ex)
             {
-                back = "";
+                back = "{\"code\":1,\"msg\":\"新增分类仿真数量错误！！\"}";
                 FileLog.WriteLog("Error：调用MiroRio.ControllersApi.Admin/ATikuClassApiController/Postaddfz([FromBody]TikuClassFz param)方法," + ex.ToString());
             }
             return GetJSONMessage(back);

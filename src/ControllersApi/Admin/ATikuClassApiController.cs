@@ -43,7 +43,7 @@ namespace MiroRio.ControllersApi.Admin
             }
             #endregion
 
-            string sWhereIdIn = " (select top " + limit + " * from AExam_TikuClass where ParentID=0 and ID not in (select top ((" + page + "-1)*" + limit + ") ID from AExam_TikuClass where ParentID=0 order by ID desc) " + sWhere + ") as b order by ID desc";
+            string sWhereIdIn = " (select top " + limit + " * from AExam_TikuClass where ParentID=0 and ID not in (select top ((" + page + "-1)*" + limit + ") ID from AExam_TikuClass where ParentID=0 " + sWhere + " order by ID desc) " + sWhere + " order by ID desc) as b order by ID desc";
             DataTable dt = MyBll.GetDataTableToIDWhere("selectTikuClass", sWhereIdIn);
             string strcount = MyBll.GetDataTableToIDWhere("selectcountTikuClass", sWhereCount).Rows[0]["total"].ToString();
             return GetJSONMessage("{\"code\":0,\"msg\": \"查询会员成功\",\"data\":" + ToJson(dt) + ",\"count\": " + strcount + "}");
@@ -94,7 +94,7 @@ namespace MiroRio.ControllersApi.Admin
                 }
                 catch (Exception ex)
                 {
-                    jsonstr = "";
+                    jsonstr = "{\"code\":1,\"msg\":\"添加分类错误！！\"}";
                     FileLog.WriteLog("Error：调用MiroRio.ControllersApi.Admin/ATikuClassApiController/Postadd([FromBody]AdminUser param)方法," + ex.ToString());
                 }
            
@@ -134,7 +134,7 @@ namespace MiroRio.ControllersApi.Admin
                 }
                 catch (Exception ex)
                 {
-                    jsonstr = "";
+                    jsonstr = "{\"code\":1,\"msg\":\"修改分类错误！！\"}";
                     FileLog.WriteLog("Error：调用MiroRio.ControllersApi.Admin/ATikuClassApiController/PostEdit([FromBody]AdminUser param)方法," + ex.ToString());
                 }
             
@@ -170,7 +170,7 @@ namespace MiroRio.ControllersApi.Admin
             }
             catch (Exception ex)
             {
-                jsonstr = "";
+                jsonstr = "{\"code\":1,\"msg\":\"删除分类错误！！\"}";
                 FileLog.WriteLog("Error：调用MiroRio.ControllersApi.Admin/ATikuClassApiController/Delete(int id)方法," + ex.ToString());
             }
             return GetJSONMessage(jsonstr);
@@ -204,7 +204,7 @@ namespace MiroRio.ControllersApi.Admin
             }
             catch (Exception ex)
             {
-                jsonstr = "";
+                jsonstr = "{\"code\":1,\"msg\":\"删除分类错误！！\"}";
                 FileLog.WriteLog("Error：调用MiroRio.ControllersApi.Admin/ATikuClassApiController/Delete(int id)方法," + ex.ToString());
             }
 

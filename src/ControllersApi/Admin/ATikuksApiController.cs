@@ -47,7 +47,7 @@ namespace MiroRio.ControllersApi.Admin
                 sqlCount += " and (a like'%" + show + "%' or b like'%" + show + "%' or c like'%" + show + "%'or d like'%" + show + "%') ";
             }
             
-            string sql = " (select top " + limit + " * from AExam_Tikuks where ID not in (select top ((" + page + "-1)*" + limit + ") ID from AExam_Tikuks order by ID desc) " + sqlBuilder + ") as b order by ID desc";
+            string sql = " (select top " + limit + " * from AExam_Tikuks where ID not in (select top ((" + page + "-1)*" + limit + ") ID from AExam_Tikuks where 1=1 " + sqlBuilder + " order by ID desc) " + sqlBuilder + " order by ID desc) as b order by ID desc";
 
             DataTable dt = MyBll.GetDataTableToIDWhere("selectTikuFour", sql);
 
@@ -124,7 +124,7 @@ namespace MiroRio.ControllersApi.Admin
             }
             catch (Exception ex)
             {
-                msg = "";
+                msg = "{\"code\":1,\"msg\":\"添加题库信息错误！！\"}";
                 Angel.Common.FileLog.WriteLog("Error：调用MiroRio.ControllersApi.Admin/ATikuksApiController/Postadd([FromBody]AdminUser param)方法," + ex.ToString());
             }
             return this.GetJSONMessage(msg);
@@ -196,7 +196,7 @@ namespace MiroRio.ControllersApi.Admin
             }
             catch (Exception ex)
             {
-                msg = "";
+                msg = "{\"code\":1,\"msg\":\"修改题库错误！！\"}";
                 Angel.Common.FileLog.WriteLog("Error：调用MiroRio.ControllersApi.Admin/ATikuksApiController/PostEdit([FromBody]AdminUser param)方法," + ex.ToString());
             }
             return this.GetJSONMessage(msg);
@@ -233,7 +233,7 @@ namespace MiroRio.ControllersApi.Admin
             }
             catch (Exception ex)
             {
-                msg = "";
+                msg = "{\"code\":1,\"msg\":\"删除信息错误！！\"}";
                 Angel.Common.FileLog.WriteLog("Error：调用MiroRio.ControllersApi.Admin/ATikuksApiController/Delete(int id)方法," + ex.ToString());
             }
             return this.GetJSONMessage(msg);
@@ -270,7 +270,7 @@ namespace MiroRio.ControllersApi.Admin
             }
             catch (Exception ex)
             {
-                msg = "";
+                msg = "{\"code\":1,\"msg\":\"删除信息错误！！\"}";
                 Angel.Common.FileLog.WriteLog("Error：调用MiroRio.ControllersApi.Admin/ATikuksApiController/Delete(int id)方法," + ex.ToString());
             }
             return this.GetJSONMessage(msg);
@@ -286,7 +286,6 @@ namespace MiroRio.ControllersApi.Admin
         /// <param name="TikuID">题库id</param>
         public void batchInsertKemuoneTikuks(string[] classlist, string TikuID)
         {
-            deleteTikuClassOrTikuks(TikuID);
             string tikuIdValue = Convert.ToInt64(TikuID).ToString();
             string vlues = string.Empty;
             for (int i = 0; i < classlist.Length; i++)
@@ -301,6 +300,8 @@ namespace MiroRio.ControllersApi.Admin
                     vlues += ",(" + classIdValue + "," + tikuIdValue + ")";
                 }
             }
+            // 分类ID都转换成功后再删除旧的关联
+            deleteTikuClassOrTikuks(TikuID);
             List<Object> paralistsys = new List<object>();
             Dictionary<string, List<Object>> hashSetsys = new Dictionary<string, List<object>>();
             paralistsys.Add("VALUES " + vlues);

@@ -49,7 +49,7 @@ namespace MiroRio.ControllersApi.Admin
                 sqlBuilder += " and show like'%" + show + "%'";
                 sqlCount += " and show like'%" + show + "%'";
             }   
-            string sql = " (select top " + limit + " * from AExam_TikuksClass where ParentID <> 0 and ID not in (select top ((" + page + "-1)*" + limit + ") ID from AExam_TikuksClass where ParentID <> 0 order by ID desc) " + sqlBuilder + ") as b order by ID desc";
+            string sql = " (select top " + limit + " * from AExam_TikuksClass where ParentID <> 0 and ID not in (select top ((" + page + "-1)*" + limit + ") ID from AExam_TikuksClass where ParentID <> 0 " + sqlBuilder + " order by ID desc) " + sqlBuilder + " order by ID desc) as b order by ID desc";
 
             DataTable dt = MyBll.GetDataTableToIDWhere("selectTikuFourClass", sql);
 
@@ -119,7 +119,7 @@ namespace MiroRio.ControllersApi.Admin
             }
             catch (Exception ex)
             {
-                msg = "";
+                msg = "{\"code\":1,\"msg\":\"添加分类错误！！\"}";
                 Angel.Common.FileLog.WriteLog("Error：调用MiroRio.ControllersApi.Admin/ATikuksClass1ApiController/Postadd([FromBody]AdminUser param)方法," + ex.ToString());
             }
             return this.GetJSONMessage(msg);
@@ -157,7 +157,7 @@ namespace MiroRio.ControllersApi.Admin
             }
             catch (Exception ex)
             {
-                msg = "";
+                msg = "{\"code\":1,\"msg\":\"修改分类错误！！\"}";
                 Angel.Common.FileLog.WriteLog("Error：调用MiroRio.ControllersApi.Admin/ATikuksClass1ApiController/PostEdit([FromBody]AdminUser param)方法," + ex.ToString());
             }
             return this.GetJSONMessage(msg);
@@ -193,7 +193,7 @@ namespace MiroRio.ControllersApi.Admin
             }
             catch (Exception ex)
             {
-                msg = "";
+                msg = "{\"code\":1,\"msg\":\"删除分类错误！！\"}";
                 Angel.Common.FileLog.WriteLog("Error：调用MiroRio.ControllersApi.Admin/ATikuksClass1ApiController/Delete(int id)方法," + ex.ToString());
             }
             return this.GetJSONMessage(msg);
@@ -229,7 +229,7 @@ namespace MiroRio.ControllersApi.Admin
             }
             catch (Exception ex)
             {
-                msg = "";
+                msg = "{\"code\":1,\"msg\":\"删除分类错误！！\"}";
                 Angel.Common.FileLog.WriteLog("Error：调用MiroRio.ControllersApi.Admin/ATikuksClass1ApiController/Delete(int id)方法," + ex.ToString());
             }
             return this.GetJSONMessage(msg);
@@ -320,12 +320,12 @@ namespace MiroRio.ControllersApi.Admin
                 }
                 else
                 {
-                    msg = "{\"code\":0,\"msg\":\"添加分类仿真数量失败！请输入抽取数量小于等于50的数据。\"}";
+                    msg = "{\"code\":1,\"msg\":\"添加分类仿真数量失败！请输入抽取数量小于等于50的数据。\"}";
                 }
             }
             catch (Exception ex)
             {
-                msg = "";
+                msg = "{\"code\":1,\"msg\":\"新增分类仿真数量错误！！\"}";
                 Angel.Common.FileLog.WriteLog("Error：调用MiroRio.ControllersApi.Admin/ATikuksClass1ApiController/Postaddfz([FromBody]TikuClassFz param)方法," + ex.ToString());
             }
             return this.GetJSONMessage(msg);

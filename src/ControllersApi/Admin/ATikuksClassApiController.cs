@@ -46,9 +46,10 @@ namespace MiroRio.ControllersApi.Admin
                 sqlid = sqlid + " and show like'%" + show + "%'";
             }
             // Pages are computed by skipping (page-1)*limit IDs in descending order. For example,
-            // page 2 and limit 15 skip 15 IDs. The text filters apply only to the outer select.
-            string sql = " (select top " + limit + " * from AExam_TikuksClass where ParentID=0 and ID not in (select top ((" + page + "-1)*" + limit + ") ID from AExam_TikuksClass where ParentID=0 order by ID desc) "
-                + textSql + ") as b order by ID desc";
+            // page 2 and limit 15 skip 15 IDs. The skip subquery takes the same text filters and
+            // order as the page.
+            string sql = " (select top " + limit + " * from AExam_TikuksClass where ParentID=0 and ID not in (select top ((" + page + "-1)*" + limit + ") ID from AExam_TikuksClass where ParentID=0 " + textSql + " order by ID desc) "
+                + textSql + " order by ID desc) as b order by ID desc";
             DataTable dt = MyBll.GetDataTableToIDWhere("selectTikuFourClass", sql);
             string sumtotal = MyBll.GetDataTableToIDWhere("selectcountTikuFourClass", sqlid).Rows[0]["total"].ToString();
             return GetJSONMessage("{\"code\":0,\"msg\": \"查询会员成功\",\"data\":" + ToJson(dt) + ",\"count\": " + sumtotal + "}");
@@ -85,7 +86,7 @@ namespace MiroRio.ControllersApi.Admin
             }
             catch (Exception ex)
             {
-                back = "";
+                back = "{\"code\":1,\"msg\":\"添加分类错误！！\"}";
                 FileLog.WriteLog("Error：调用MiroRio.ControllersApi.Admin/ATikuksClassApiController/Postadd([FromBody]AdminUser param)方法," + ex.ToString());
             }
             return GetJSONMessage(back);
@@ -121,7 +122,7 @@ namespace MiroRio.ControllersApi.Admin
             }
             catch (Exception ex)
             {
-                back = "";
+                back = "{\"code\":1,\"msg\":\"修改分类错误！！\"}";
                 FileLog.WriteLog("Error：调用MiroRio.ControllersApi.Admin/ATikuksClassApiController/PostEdit([FromBody]AdminUser param)方法," + ex.ToString());
             }
             return GetJSONMessage(back);
@@ -157,7 +158,7 @@ namespace MiroRio.ControllersApi.Admin
             }
             catch (Exception ex)
             {
-                back = "";
+                back = "{\"code\":1,\"msg\":\"删除分类错误！！\"}";
                 FileLog.WriteLog("Error：调用MiroRio.ControllersApi.Admin/ATikuksClassApiController/Delete(int id)方法," + ex.ToString());
             }
             return GetJSONMessage(back);
@@ -193,7 +194,7 @@ namespace MiroRio.ControllersApi.Admin
             }
             catch (Exception ex)
             {
-                back = "";
+                back = "{\"code\":1,\"msg\":\"删除分类错误！！\"}";
                 FileLog.WriteLog("Error：调用MiroRio.ControllersApi.Admin/ATikuksClassApiController/Delete(int id)方法," + ex.ToString());
             }
             return GetJSONMessage(back);
