@@ -35,7 +35,6 @@ namespace MiroRio.ControllersApi.Admin
             string rsmsg = string.Empty;
             try
             {
-                #region 1
                 string pwd = DESEncrypt.Base64Encode(DESEncrypt.EncryptText(adminuser.password));
                 string safeName = (adminuser.username ?? string.Empty).Replace("'", "''");
                 string pname = " WHERE 1=1 and ManageName='" + safeName + "' and ManagePwd='" + pwd + "'";
@@ -71,7 +70,6 @@ namespace MiroRio.ControllersApi.Admin
                     System.Web.HttpContext.Current.Response.AppendCookie(new System.Web.HttpCookie(FormsAuthentication.FormsCookieName) { Expires = DateTime.Now.AddDays(-10) });
                     rsmsg = "{\"code\":1,\"msg\":\"" + "用户登录错误！！" + "\"}";
                 }
-                #endregion
             }
             catch (Exception ex)
             {

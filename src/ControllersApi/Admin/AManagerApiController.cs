@@ -59,7 +59,6 @@ namespace MiroRio.ControllersApi.Admin
                 param.LastTime = System.DateTime.Now.ToString();
                 param.LastIP = UtilFunction.GetIPAddress();
 
-                #region 1
                 List<Object> list = new List<object>();
                 Dictionary<string, List<object>> dic = new Dictionary<string, List<object>>();
                 // INSERT INTO AExam_Admin (ManageName, ManagePwd,  ManageLevel,LastTime,LastIP)  VALUES(:ManageName,:ManagePwd,:ManageLevel,:LastTime,:LastIP)
@@ -79,7 +78,6 @@ namespace MiroRio.ControllersApi.Admin
                 {
                     rsmsg = "{\"code\":1,\"msg\":\"" + "添加管理员错误！！" + "\"}";
                 }
-                #endregion
             }
             catch (Exception ex)
             {
@@ -99,7 +97,6 @@ namespace MiroRio.ControllersApi.Admin
             try
             {
 
-                #region 1
                 List<Object> list = new List<object>();
                 Dictionary<string, List<object>> dic = new Dictionary<string, List<object>>();
 
@@ -117,7 +114,6 @@ namespace MiroRio.ControllersApi.Admin
                 {
                     rsmsg = "{\"code\":1,\"msg\":\"" + "修改管理员错误！！" + "\"}";
                 }
-                #endregion
             }
             catch (Exception ex)
             {

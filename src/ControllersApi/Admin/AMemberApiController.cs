@@ -61,7 +61,7 @@ namespace MiroRio.ControllersApi.Admin
             List<TikuTree> tlist = null;
             try
             {
-                if (subject == "1") //科目2
+                if (subject == "1") //科目1
                 {
                     tlist = getTikuClassTreeList("0");
                 }
@@ -161,27 +161,27 @@ namespace MiroRio.ControllersApi.Admin
                 MyBll.InsUpdDelDataTableToParam(paramMap);
                 string adminID = UtilFunction.GetCookie("ManageId");
 
-                foreach (TikuTree iii in param.data)
+                foreach (TikuTree node in param.data)
                 {
                     Dictionary<string, List<object>> paramMap_fj = new Dictionary<string, List<object>>();
                     List<Object> values_fj = new List<object>();
                     values_fj.Add(userid);
-                    values_fj.Add(iii.id);
+                    values_fj.Add(node.id);
                     values_fj.Add(sid);
                     values_fj.Add(adminID);
                     values_fj.Add(DateTime.Now.ToString());
                     paramMap_fj.Add("insertMemberRole", values_fj);
 
                     MyBll.InsUpdDelDataTableToParam(paramMap_fj);//执行添加
-                    if (iii.children != null)
+                    if (node.children != null)
                     {
-                        foreach (TikuTree jj in iii.children)
+                        foreach (TikuTree child in node.children)
                         {
                             Dictionary<string, List<object>> paramMap_fj_z = new Dictionary<string, List<object>>();
                             List<Object> values_fj_z = new List<object>();
 
                             values_fj_z.Add(userid);
-                            values_fj_z.Add(jj.id);
+                            values_fj_z.Add(child.id);
                             values_fj_z.Add(sid);
                             values_fj_z.Add(adminID);
                             values_fj_z.Add(DateTime.Now.ToString());

@@ -55,7 +55,7 @@ namespace MiroRio.ControllersApi.Admin
                 sm.href = row["menuurl"].ToString();
                 sm.fontFamily = row["menucode"].ToString();
                 sm.icon = row["menuicon"].ToString();
-                if (mEnuber == 1)
+                if (menuNumber == 1)
                 {
                     sm.spread = true;
                     sm.isCheck = true;
@@ -71,10 +71,10 @@ namespace MiroRio.ControllersApi.Admin
                     sm.children = GetAllNodes(row["id"].ToString(), dt);
                 }
                 modlist.Add(sm);
-                mEnuber++;
+                menuNumber++;
             }
             return modlist;
         }
-        private int mEnuber = 1;
+        private int menuNumber = 1;
     }
 }

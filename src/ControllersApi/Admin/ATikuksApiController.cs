@@ -287,24 +287,24 @@ namespace MiroRio.ControllersApi.Admin
         public void batchInsertKemuoneTikuks(string[] classlist, string TikuID)
         {
             string tikuIdValue = Convert.ToInt64(TikuID).ToString();
-            string vlues = string.Empty;
+            string values = string.Empty;
             for (int i = 0; i < classlist.Length; i++)
             {
                 string classIdValue = Convert.ToInt64(classlist[i]).ToString();
                 if (i == 0)
                 {
-                    vlues += "(" + classIdValue + "," + tikuIdValue + ")";
+                    values += "(" + classIdValue + "," + tikuIdValue + ")";
                 }
                 else
                 {
-                    vlues += ",(" + classIdValue + "," + tikuIdValue + ")";
+                    values += ",(" + classIdValue + "," + tikuIdValue + ")";
                 }
             }
             // 分类ID都转换成功后再删除旧的关联
             deleteTikuClassOrTikuks(TikuID);
             List<Object> paralistsys = new List<object>();
             Dictionary<string, List<Object>> hashSetsys = new Dictionary<string, List<object>>();
-            paralistsys.Add("VALUES " + vlues);
+            paralistsys.Add("VALUES " + values);
             hashSetsys.Add("insertTikuClassOrTikuks", paralistsys);
             int execline = MyBll.InsUpdDelDataTableToParam(hashSetsys);
         }

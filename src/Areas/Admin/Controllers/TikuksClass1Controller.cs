@@ -29,14 +29,14 @@ namespace MiroRio.Areas.Admin.Controllers
 
         {
             List<MTikuClass> grid = new List<MTikuClass>();
-            grid = GetCountryList();
+            grid = GetCategoryList();
             var model = new SelectList(grid, "ID", "Name", 0);
 
             return View(model);
         }
 
 
-        public List<MTikuClass> GetCountryList()
+        public List<MTikuClass> GetCategoryList()
         {
             string param = " AExam_TikuksClass WHERE ParentID=0 ";
             DataTable dt = MyBll.GetDataTableToIDWhere("selectTikuFourClass", param);
@@ -75,7 +75,7 @@ namespace MiroRio.Areas.Admin.Controllers
 
 
             List<MTikuClass> grid = new List<MTikuClass>();
-            grid = GetCountryList();
+            grid = GetCategoryList();
             var model = new SelectList(grid, "ID", "Name", 0);
             EditOjbectClass tkss = new EditOjbectClass();
             tkss.Myselect = model;

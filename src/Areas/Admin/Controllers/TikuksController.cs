@@ -26,7 +26,7 @@ namespace MiroRio.Areas.Admin.Controllers
             ViewBag.MaxFileUpload = Configs.GetValue("MaxFileUpload");
             ViewBag.UploadFileType = Configs.GetValue("UploadFileType");
             List<MTikuClass> grid = new List<MTikuClass>();
-            grid = GetCountryList();
+            grid = GetCategoryList();
             var model = new SelectList(grid, "ID", "Name", 0);
 
             return View(model);
@@ -65,7 +65,7 @@ namespace MiroRio.Areas.Admin.Controllers
 
 
             List<MTikuClass> grid = new List<MTikuClass>();
-            grid = GetCountryList();
+            grid = GetCategoryList();
             var model = new SelectList(grid, "ID", "Name", 0);
             EditOjbectClasstkks tikuuks = new EditOjbectClasstkks();
             tikuuks.Myselect = model;
@@ -118,7 +118,7 @@ namespace MiroRio.Areas.Admin.Controllers
             }
         }
 
-        public List<MTikuClass> GetCountryList()
+        public List<MTikuClass> GetCategoryList()
         {
             string param = " AExam_TikuksClass WHERE ParentID<>0 ";
             DataTable dt = MyBll.GetDataTableToIDWhere("selectTikuFourClass", param);
