@@ -127,7 +127,6 @@ namespace MiroRio.Controllers
         {
             //exam体系
             object looksubject = Session["subject"];
-            string tikuclassT = string.Empty;
             if (looksubject != null)
             {
                 if (looksubject.ToString() == "1")

@@ -111,7 +111,6 @@ namespace MiroRio.Controllers
         /// <returns></returns>
         public ActionResult GetQuestion()
         {
-            UOjbectClass UO = new UOjbectClass();
             Tiku tiku = new Tiku();
             try
             {
@@ -428,7 +427,7 @@ namespace MiroRio.Controllers
                 // e.g. 37 of 50 gives 74. With a size of 0 the float division gives NaN or
                 // infinity, Convert.ToDecimal throws, and the view gets a score left at its
                 // default.
-                double tscore = Convert.ToDouble(Math.Round(Convert.ToDecimal(((float)(uscore.CountOk) / (float)(uscore.TotalCount) * 100)), 2));
+                double tscore = Convert.ToDouble(Math.Round(Convert.ToDecimal(((float)(uscore.CountOk) / uscore.TotalCount * 100)), 2));
                 uscore.TScore = tscore;
 
             }
@@ -449,7 +448,6 @@ namespace MiroRio.Controllers
         {
             object sortid = Session["sortid"];
             object isRandom = Session["israndom"];
-            string strGuid = Guid.NewGuid().ToString();
             string strSql = string.Empty;
             DataTable dt = new DataTable();
             UOjbectClass uo = new UOjbectClass();
@@ -509,7 +507,6 @@ namespace MiroRio.Controllers
         public ActionResult GlobalErrorQuestionReDo()
         {
             ViewBag.AngelSystemName = Angel.Common.Configs.GetValue("AngelSystemName");
-            string strGuid = Guid.NewGuid().ToString();
             string strSql = string.Empty;
             DataTable dt = new DataTable();
             UOjbectClass uo = new UOjbectClass();
@@ -552,7 +549,6 @@ namespace MiroRio.Controllers
         [ValidateAntiForgeryToken]
         public JsonResult ErrorQuestionTruncate()
         {
-            string strSql = string.Empty;
             int ijson = 0;
             string strMessage = string.Empty;
             try
@@ -599,8 +595,6 @@ namespace MiroRio.Controllers
         public ActionResult FZKS()
         {
             ViewBag.AngelSystemName = Angel.Common.Configs.GetValue("AngelSystemName");
-            string code = GetisFormvalue("code");
-            string isRandom = GetisFormvalue("isRandom");
             string strGuid = Guid.NewGuid().ToString();
             UOjbectClass uo = new UOjbectClass();
             List<TikuNumber> lst = new List<TikuNumber>();
@@ -625,8 +619,7 @@ namespace MiroRio.Controllers
             DataTable dtQueryFzks = MyBll.GetDataTableToID("QueryAExamFzksInfo" + strParam);
 
             DataRow[] FZKSresult = dtQueryFzks.Select("Fzks_percentage <> '0'");
-            DataTable FZKSdatatable = new DataTable();
-            FZKSdatatable = dtQueryFzks.Clone();
+            DataTable FZKSdatatable = dtQueryFzks.Clone();
             foreach (DataRow dr in FZKSresult)
             {
                 FZKSdatatable.Rows.Add(dr.ItemArray);
@@ -670,8 +663,7 @@ namespace MiroRio.Controllers
                     str2 = str2 + " ) and c='0' and d='0' order by newid()";
                     int topvalue2 = 0;
                     DataTable dt2 = MyBll.GetResult(str2);
-                    DataTable dt2_2 = new DataTable();
-                    dt2_2 = dt2.Copy();
+                    DataTable dt2_2 = dt2.Copy();
                     // Short draws from the category pool are topped up with random questions from
                     // outside it, e.g. 32 found gives 8 more. If the whole bank is too small the
                     // total stays below 40.
@@ -692,8 +684,7 @@ namespace MiroRio.Controllers
                     str3 = str3 + " ) and c <> '0' and d <> '0' order by newid() ";
                     int topvalue3 = 0;
                     DataTable dt3 = MyBll.GetResult(str3);
-                    DataTable dt3_1 = new DataTable();
-                    dt3_1 = dt3.Copy();
+                    DataTable dt3_1 = dt3.Copy();
                     if (dt3 != null && dt3.Rows.Count < 60)
                     {
                         topvalue3 = 60 - dt3.Rows.Count;
@@ -750,8 +741,7 @@ namespace MiroRio.Controllers
                     str2 = str2 + " ) and qustType='001' order by newid()";
                     int topvalue2 = 0;
                     DataTable dt2 = MyBll.GetResult(str2);
-                    DataTable dt2_2 = new DataTable();
-                    dt2_2 = dt2.Copy();
+                    DataTable dt2_2 = dt2.Copy();
                     if (dt2 != null && dt2.Rows.Count < 20)
                     {
                         topvalue2 = 20 - dt2.Rows.Count;
@@ -770,8 +760,7 @@ namespace MiroRio.Controllers
 
                     int topvalue3 = 0;
                     DataTable dt3 = MyBll.GetResult(str3);
-                    DataTable dt3_1 = new DataTable();
-                    dt3_1 = dt3.Copy();
+                    DataTable dt3_1 = dt3.Copy();
                     if (dt3 != null && dt3.Rows.Count < 20)
                     {
                         topvalue3 = 20 - dt3.Rows.Count;
@@ -787,8 +776,7 @@ namespace MiroRio.Controllers
 
                     int topvalue4 = 0;
                     DataTable dt4 = MyBll.GetResult(str4);
-                    DataTable dt4_1 = new DataTable();
-                    dt4_1 = dt4.Copy();
+                    DataTable dt4_1 = dt4.Copy();
                     if (dt4 != null && dt4.Rows.Count < 10)
                     {
                         topvalue4 = 10 - dt4.Rows.Count;

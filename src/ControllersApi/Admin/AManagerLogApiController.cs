@@ -31,7 +31,6 @@ namespace MiroRio.ControllersApi.Admin
             string page = Convert.ToInt32(keyValuePairs["page"]).ToString();//页码
             string limit = Convert.ToInt32(keyValuePairs["limit"]).ToString();
             string sortName = SqlEscape(this.GetisParamvalue("sortName"));
-            string show = this.GetisParamvalue("show");
             string sqlBuilder = " ";
             string sqlCount = " AExam_Admin_loginlog where 1=1 ";
             //用户名不为空

@@ -334,7 +334,6 @@ namespace MiroRio.ControllersApi.Admin
             string page = int.Parse(paramMap["page"].ToString()).ToString();
             string limit = int.Parse(paramMap["limit"].ToString()).ToString();
             string sortName = SqlText(GetisParamvalue("sortName"));
-            string show = GetisParamvalue("show");
             string sWhere = " ";
             string sWhereCount = " AExam_MemberUser_loginlog where 1=1 ";
 

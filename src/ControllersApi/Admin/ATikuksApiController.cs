@@ -306,7 +306,7 @@ namespace MiroRio.ControllersApi.Admin
             Dictionary<string, List<Object>> hashSetsys = new Dictionary<string, List<object>>();
             paralistsys.Add("VALUES " + values);
             hashSetsys.Add("insertTikuClassOrTikuks", paralistsys);
-            int execline = MyBll.InsUpdDelDataTableToParam(hashSetsys);
+            MyBll.InsUpdDelDataTableToParam(hashSetsys);
         }
         /// <summary>
         /// 根据题库ID删除分类与题库数据
@@ -317,7 +317,7 @@ namespace MiroRio.ControllersApi.Admin
             Dictionary<string, List<Object>> hashSetsys = new Dictionary<string, List<object>>();
             paralistsys.Add(TikuID);
             hashSetsys.Add("deleteTikuClassOrTikuks", paralistsys);
-            int execline = MyBll.InsUpdDelDataTableToParam(hashSetsys);
+            MyBll.InsUpdDelDataTableToParam(hashSetsys);
         }
         /// <summary>
         /// 批量根据题库id删除分类与题库数据
@@ -329,7 +329,7 @@ namespace MiroRio.ControllersApi.Admin
             Dictionary<string, List<Object>> hashSetsys = new Dictionary<string, List<object>>();
             paralistsys.Add(TikuIDs);
             hashSetsys.Add("batchdeleteTikuClassOrTikuks", paralistsys);
-            int execline = MyBll.InsUpdDelDataTableToParam(hashSetsys);
+            MyBll.InsUpdDelDataTableToParam(hashSetsys);
         }
         /// <summary>
         /// 转义SQL字符串中的单引号

@@ -28,8 +28,7 @@ namespace MiroRio.Areas.Admin.Controllers
         public ActionResult Add()
 
         {
-            List<MTikuClass> grid = new List<MTikuClass>();
-            grid = GetCategoryList();
+            List<MTikuClass> grid = GetCategoryList();
             var model = new SelectList(grid, "ID", "Name", 0);
 
             return View(model);
@@ -74,8 +73,7 @@ namespace MiroRio.Areas.Admin.Controllers
             }
 
 
-            List<MTikuClass> grid = new List<MTikuClass>();
-            grid = GetCategoryList();
+            List<MTikuClass> grid = GetCategoryList();
             var model = new SelectList(grid, "ID", "Name", 0);
             EditOjbectClass tkss = new EditOjbectClass();
             tkss.Myselect = model;

@@ -25,8 +25,7 @@ namespace MiroRio.Areas.Admin.Controllers
         {
             ViewBag.MaxFileUpload = Configs.GetValue("MaxFileUpload");
             ViewBag.UploadFileType = Configs.GetValue("UploadFileType");
-            List<MTikuClass> grid = new List<MTikuClass>();
-            grid = GetCategoryList();
+            List<MTikuClass> grid = GetCategoryList();
             var model = new SelectList(grid, "ID", "Name", 0);
 
             return View(model);
@@ -64,8 +63,7 @@ namespace MiroRio.Areas.Admin.Controllers
             }
 
 
-            List<MTikuClass> grid = new List<MTikuClass>();
-            grid = GetCategoryList();
+            List<MTikuClass> grid = GetCategoryList();
             var model = new SelectList(grid, "ID", "Name", 0);
             EditOjbectClasstkks tikuuks = new EditOjbectClasstkks();
             tikuuks.Myselect = model;
